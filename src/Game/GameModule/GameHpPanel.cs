@@ -4,7 +4,6 @@ using Game.Core.GameData;
 using Game.Core.PopupMessage;
 using Game.Core.Resource;
 using Game.Core.Scene;
-using Game.Core.Sound;
 using LogFramework;
 using System.Collections.Generic;
 using UnityEngine;

@@ -214,7 +214,7 @@ namespace Game.GameModule
             }
         }
 
-        public virtual void LoseHp(int _hp, int bodyPart)
+        public virtual void LoseHp(int _hp, int bodyPart = 0)
         {
             // Head hits are counted only when the local user is the current attacker. The attacker
             // id is read from the current module, not from this instance.

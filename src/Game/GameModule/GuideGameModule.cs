@@ -9,7 +9,6 @@ using Game.Core.Config.TableData;
 using Game.Core.GameData;
 using Game.Core.Resource;
 using LogFramework;
-using Game.Module.AudioSystem;
 using Game.Module.Player;
 
 namespace Game.GameModule

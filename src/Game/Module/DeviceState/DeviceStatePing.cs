@@ -1,13 +1,7 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using Google.Protobuf;
-using Phoenix.Protocol.GameService;
-using Phoenix.Protocol.MessageType;
-using Phoenix.Protocol.HallService;
-using Phoenix.Protocol.Common;
 using Game.Utils.UGUI;
-using Phoenix.Protocol.Common.Codes;
 
 namespace Game.Module.DeviceState
 {

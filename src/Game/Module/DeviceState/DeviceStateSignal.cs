@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Game.Core.Device;
 
 using Game.Core.DeviceInfo;
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// 面板接口
+/// </summary>
+public interface IPanel
+{
+    void ShowPanel();
+
+    void HidePanel(bool destroyAfterAnimation = true);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Game.Core
+{
+    public class GameMain : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,53 @@
+using Game.Core.Event;
+using Game.GameModule;
+using Game.Module.DeviceState;
+using Game.Module.Hall;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Game.Core.Scene
+{
+    public enum SceneType
+    {
+        None,
+        HallScene,
+        GuideScene,
+        PVEGameScene,
+        PVPGameScene,
+        RewardGameScene
+    }
+
+    /// <summary>
+    /// 场景切换：通知退出，加载场景，启动状态栏和场景的模块
+    /// </summary>
+    public class AppSceneManager : MonoSingleton<AppSceneManager>
+    {
+        public SceneType CurrentSceneType { get; private set; }
+
+        public void EnterScene(SceneType type, bool isAsync)
+        {
+            EventBus.Instance.Post(EventID.SceneExit);
+            SceneManager.LoadScene(type.ToString());
+            CurrentSceneType = type;
+            DeviceStateModule.Instance.Init();
+            switch (type)
+            {
+                case SceneType.HallScene:
+                    HallModule.Instance.Init();
+                    break;
+                case SceneType.GuideScene:
+                    GuideGameModule.Instance.ShowScene();
+                    break;
+                case SceneType.PVEGameScene:
+                    PVEGameModule.Instance.ShowScene();
+                    break;
+                case SceneType.PVPGameScene:
+                    PVPGameModule.Instance.ShowScene();
+                    break;
+                case SceneType.RewardGameScene:
+                    RewardGameModule.Instance.ShowScene();
+                    break;
+            }
+        }
+    }
+}

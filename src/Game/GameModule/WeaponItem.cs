@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Game.GameModule
+{
+    public class WeaponItem : MonoBehaviour
+    {
+        public void SetInfo(int _weaponId)
+        {
+        }
+    }
+}

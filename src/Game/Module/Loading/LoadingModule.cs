@@ -1,0 +1,11 @@
+using Game.Core.XLua;
+
+namespace Game.Module.Loading
+{
+    public class LoadingModule : ModuleSingleton<LoadingModule>
+    {
+        public void CanDispear()
+        {
+        }
+    }
+}

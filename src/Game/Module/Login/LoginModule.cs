@@ -1,0 +1,7 @@
+namespace Game.Module.Login
+{
+    public class LoginModule : Singleton<LoginModule>
+    {
+        public string ServerIPFromHttp;
+    }
+}
