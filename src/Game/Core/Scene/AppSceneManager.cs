@@ -1,4 +1,5 @@
 using Game.Core.Event;
+using Game.Core.GameData;
 using Game.GameModule;
 using Game.Module.DeviceState;
 using Game.Module.Hall;
@@ -36,15 +37,22 @@ namespace Game.Core.Scene
                     HallModule.Instance.Init();
                     break;
                 case SceneType.GuideScene:
+                    GameModuleDataManager.Instance.SetLocalPersons();
                     GuideGameModule.Instance.ShowScene();
                     break;
                 case SceneType.PVEGameScene:
+                    // 匹配到电脑的比赛已经由匹配结果填好了玩家
+                    if (GameDataManager.Instance.curGameType == GameType.Game_PVE)
+                    {
+                        GameModuleDataManager.Instance.SetLocalPersons();
+                    }
                     PVEGameModule.Instance.ShowScene();
                     break;
                 case SceneType.PVPGameScene:
                     PVPGameModule.Instance.ShowScene();
                     break;
                 case SceneType.RewardGameScene:
+                    GameModuleDataManager.Instance.SetLocalPersons();
                     RewardGameModule.Instance.ShowScene();
                     break;
             }
