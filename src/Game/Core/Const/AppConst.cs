@@ -63,6 +63,18 @@ namespace Game.Core.Const
         public const int ReliveGold = 200;
         public const float StandTime = 1.5f;
         public const float StandToPrepare = 1f;
+        //对战：武器满力度速度、拉满的像素、各部位伤害(头 身体 脚)、分裂角度、地面层、电脑误差和等待、回合秒数、镜头
+        public const float ArrowSpeed = 28;
+        public const float MaxDragDistance = 300;
+        public static readonly int[] BodyHarms = { 0, 40, 25, 15 };
+        public const float SplitAngle = 8;
+        public const int GroundLayer = 11;
+        public const float BodyHeight = 1.5f;
+        public const float ComputerError = 2;
+        public const float ComputerWait = 1.5f;
+        public const int RoundTime = 15;
+        public const float CameraHeight = 3;
+        public const float CameraSpeed = 5;
         #endregion
     }
 
