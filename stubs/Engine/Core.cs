@@ -1,0 +1,261 @@
+// Stand-in for the Unity engine (UnityEngine): Object, GameObject, Component, Behaviour, MonoBehaviour, attributes.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+
+    public class Object
+    {
+        static int lastId;
+        internal int id = Interlocked.Increment(ref lastId);
+        internal bool destroyed;
+        string objName = "";
+
+        public virtual string name { get => objName; set => objName = value; }
+        public int GetInstanceID() => id;
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+        public override bool Equals(object o) => o == null ? destroyed : ReferenceEquals(this, o);
+        public override int GetHashCode() => id;
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+        public static bool operator ==(Object a, Object b) { bool an = IsNull(a), bn = IsNull(b); return an || bn ? an && bn : ReferenceEquals(a, b); }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+
+        internal Object CloneAsset() { var c = (Object)MemberwiseClone(); c.id = Interlocked.Increment(ref lastId); c.name = name + "(Clone)"; return c; }
+
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
+        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+        public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object => (T)Instantiate((Object)original, parent, worldSpace);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+
+        // Deferred to the end of the frame (or t seconds later), like Unity.
+        public static void Destroy(Object obj, float t = 0f)
+        {
+            if (obj == null) return;
+            if (t > 0) PlayerLoop.AddTimer(null, null, t, -1, obj);
+            else if (!PlayerLoop.destroyQueue.Contains(obj)) PlayerLoop.destroyQueue.Add(obj);
+        }
+        public static void DestroyImmediate(Object obj) { if (obj != null) PlayerLoop.DestroyNow(obj); }
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var g = target as GameObject ?? (target as Component)?.gameObject;
+            if (g != null) g.transform.root.gameObject.keep = true;
+        }
+        public static T FindObjectOfType<T>() where T : Object { var l = FindObjectsOfType<T>(); return l.Length > 0 ? l[0] : null; }
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var list = new List<T>();
+            PlayerLoop.ForEachActive(g => { if (g is T t) list.Add(t); foreach (var c in g.comps) if (c is T ct && !c.destroyed) list.Add(ct); });
+            return list.ToArray();
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        public string tag { get => go.tag; set => go.tag = value; }
+        public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
+        public bool CompareTag(string t) => go.tag == t;
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public bool TryGetComponent<T>(out T c) => go.TryGetComponent(out c);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool enabledValue = true;
+        public bool enabled { get => enabledValue; set { if (enabledValue == value) return; enabledValue = value; EnabledChanged(); } }
+        public bool isActiveAndEnabled => enabledValue && go != null && go.activeInHierarchy;
+        internal virtual void EnabledChanged() { }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, started, live, startQueued;
+
+        internal override void EnabledChanged() => Refresh();
+
+        // Brings the messages up to date with the active/enabled state: Awake once, OnEnable/OnDisable, queue Start.
+        internal void Refresh()
+        {
+            if (destroyed || go == null || !go.inScene || go.destroying) return;
+            if (!awoken && go.activeInHierarchy)
+            {
+                awoken = true;
+                PlayerLoop.Send(this, "Awake");
+            }
+            bool want = awoken && !destroyed && !go.destroying && enabledValue && go.activeInHierarchy;
+            if (want && !live)
+            {
+                live = true;
+                PlayerLoop.Send(this, "OnEnable");
+                if (!started && !startQueued) { startQueued = true; PlayerLoop.startQueue.Add(this); }
+            }
+            else if (!want && live)
+            {
+                live = false;
+                PlayerLoop.Send(this, "OnDisable");
+            }
+        }
+
+        public void Invoke(string methodName, float time) => PlayerLoop.AddTimer(this, methodName, time, -1, null);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddTimer(this, methodName, time, repeatRate, null);
+        public void CancelInvoke() => PlayerLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this));
+        public void CancelInvoke(string methodName) => PlayerLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && t.method == methodName);
+        public bool IsInvoking(string methodName) => PlayerLoop.timers.Exists(t => ReferenceEquals(t.owner, this) && t.method == methodName);
+        public bool IsInvoking() => PlayerLoop.timers.Exists(t => ReferenceEquals(t.owner, this));
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> comps = new List<Component>();
+        internal bool activeSelfValue = true, inScene, keep, destroying;
+        Transform t;
+
+        public Transform transform => t;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public GameObject gameObject => this;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, !Resources.loadingTemplate) { }
+        public GameObject(string name, params Type[] components) : this(name) { foreach (var c in components) AddComponent(c); }
+        internal GameObject(string name, bool scene)
+        {
+            this.name = name;
+            t = new Transform { go = this };
+            comps.Add(t);
+            inScene = scene;
+            if (scene) PlayerLoop.AddRoot(this);
+        }
+
+        public bool activeSelf => activeSelfValue;
+        public bool activeInHierarchy => activeSelfValue && (t.parentT == null || t.parentT.go.activeInHierarchy);
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value) return;
+            activeSelfValue = value;
+            RefreshTree();
+        }
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        internal void RefreshTree()
+        {
+            if (!inScene || destroyed) return;
+            foreach (var c in comps.ToArray()) if (c is MonoBehaviour mb) mb.Refresh();
+            foreach (var ch in t.children.ToArray()) ch.go.RefreshTree();
+        }
+
+        internal void CollectTree(List<GameObject> into)
+        {
+            into.Add(this);
+            foreach (var ch in t.children) ch.go.CollectTree(into);
+        }
+
+        // UI components live on RectTransforms: swap the plain Transform for one, keeping its place and values.
+        internal void MakeRect()
+        {
+            if (t is RectTransform) return;
+            var r = new RectTransform { go = this, lp = t.lp, lr = t.lr, ls = t.ls, parentT = t.parentT };
+            r.children.AddRange(t.children);
+            foreach (var ch in r.children) ch.parentT = r;
+            if (t.parentT != null) t.parentT.children[t.parentT.children.IndexOf(t)] = r;
+            t.destroyed = true;
+            comps[0] = r;
+            t = r;
+        }
+
+        public Component AddComponent(Type type)
+        {
+            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
+            {
+                Debug.LogError("AddComponent: " + type + " is not a component type");
+                return null;
+            }
+            if (type == typeof(Transform)) return t;
+            if (type == typeof(RectTransform) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(type)) MakeRect();
+            if (type == typeof(RectTransform)) return t;
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.go = this;
+            comps.Add(c);
+            if (c is MonoBehaviour mb) mb.Refresh();
+            return c;
+        }
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public T GetComponent<T>() => GetComponent(typeof(T)) is T c ? c : default;
+        public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
+        public T[] GetComponents<T>()
+        {
+            var l = new List<T>();
+            foreach (var c in comps) if (!c.destroyed && c is T ct) l.Add(ct);
+            return l.ToArray();
+        }
+        void Collect<T>(bool inactive, List<T> into, bool firstOnly)
+        {
+            if (!inactive && !activeInHierarchy) return;
+            foreach (var c in comps) if (!c.destroyed && c is T ct) { into.Add(ct); if (firstOnly) return; }
+            foreach (var ch in t.children) { ch.go.Collect(inactive, into, firstOnly); if (firstOnly && into.Count > 0) return; }
+        }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(includeInactive, l, true); return l.Count > 0 ? l[0] : default; }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(includeInactive, l, false); return l.ToArray(); }
+        public T GetComponentInParent<T>()
+        {
+            for (var p = t; p != null; p = p.parentT) { var c = p.go.GetComponent<T>(); if (c != null) return c; }
+            return default;
+        }
+
+        // Active scene objects only: by name, or by path from a root ("a/b/c").
+        public static GameObject Find(string name)
+        {
+            PlayerLoop.EnsureStarted();
+            if (name.Contains('/'))
+            {
+                var parts = name.TrimStart('/').Split('/', 2);
+                foreach (var r in PlayerLoop.roots)
+                {
+                    if (r.name != parts[0]) continue;
+                    var f = parts.Length > 1 ? r.t.Find(parts[1]) : r.t;
+                    if (f != null && f.go.activeInHierarchy) return f.go;
+                }
+                return null;
+            }
+            GameObject found = null;
+            PlayerLoop.ForEachActive(g => { if (found == null && g.name == name) found = g; });
+            return found;
+        }
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            var l = new List<GameObject>();
+            PlayerLoop.ForEachActive(g => { if (g.tag == tag) l.Add(g); });
+            return l.ToArray();
+        }
+        public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
+        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+    }
+}
