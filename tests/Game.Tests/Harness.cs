@@ -1,0 +1,130 @@
+extern alias server;
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Game.Core;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the game as the player does: a fresh device, the servers' stand-in in this process,
+    /// GameMain on a new root object, frames stepped until something has happened.
+    /// </summary>
+    public static class Harness
+    {
+        public const int HttpPort = 18800;
+        public const int SocketPort = 18801;
+        public const float Frame = 1 / 30f;
+        static server::GameServer.Server gameServer;
+
+        static readonly Type[] singletonTypes = { typeof(Singleton<>), typeof(MonoSingleton<>), typeof(Game.GameModule.GameModuleSingleton<>) };
+
+        public static void EnsureServer()
+        {
+            if (gameServer != null)
+            {
+                return;
+            }
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", string.Format("http://127.0.0.1:{0}/", HttpPort));
+            gameServer = server::GameServer.ServerHost.Start(HttpPort, SocketPort, 2f);
+        }
+
+        /// <summary>A new device: the engine's world, its prefs and every singleton of the game start over.</summary>
+        public static void Reset()
+        {
+            EnsureServer();
+            PlayerLoop.Reset();
+            foreach (Type type in typeof(GameMain).Assembly.GetTypes())
+            {
+                foreach (Type generic in singletonTypes)
+                {
+                    Type closed;
+                    try
+                    {
+                        closed = generic.MakeGenericType(type);
+                    }
+                    catch (ArgumentException)
+                    {
+                        continue;
+                    }
+                    FieldInfo field = closed.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+                    if (field != null)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Starts the game as the player does and steps until the hall has all its data.</summary>
+        public static void StartGame(bool skipTutorial = true)
+        {
+            Reset();
+            if (skipTutorial)
+            {
+                PlayerPrefs.SetInt(Game.Core.Const.AppConst.Key_noob, 1);
+            }
+            new GameObject("GameMain").AddComponent<GameMain>();
+            StepUntil(() => Game.Module.Hall.HallModule.Instance.a == 5 && Find("HallPanel") != null);
+            Step(0.2f);
+        }
+
+        public static void Step(float seconds)
+        {
+            for (float t = 0; t < seconds; t += Frame)
+            {
+                PlayerLoop.Step(Frame);
+            }
+        }
+
+        /// <summary>Steps frames (letting the network answer in real time) until done, or fails.</summary>
+        public static void StepUntil(Func<bool> done, float timeoutSeconds = 15)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (watch.Elapsed.TotalSeconds > timeoutSeconds)
+                {
+                    throw new Xunit.Sdk.XunitException("timed out waiting");
+                }
+                PlayerLoop.Step(Frame);
+                Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>The active object whose hierarchy path ends with path.</summary>
+        public static GameObject Find(string path)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .FirstOrDefault(g => g.activeInHierarchy && PathOf(g.transform).EndsWith(path));
+        }
+
+        public static T Find<T>(string path) where T : Component
+        {
+            GameObject go = Find(path);
+            return go == null ? null : go.GetComponent<T>();
+        }
+
+        public static void Click(string path)
+        {
+            Button button = UnityEngine.Object.FindObjectsOfType<Button>()
+                .FirstOrDefault(b => b.gameObject.activeInHierarchy && b.interactable && PathOf(b.transform).EndsWith(path));
+            Assert.True(button != null, "no button " + path);
+            button.onClick.Invoke();
+            Step(0.1f);
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+    }
+}
