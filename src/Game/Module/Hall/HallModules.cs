@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using Game.Core.Canvas;
+using Game.Core.Config.TableData;
+using Game.Core.GameData;
 using Game.Core.XLua;
+using LitJson;
 using UnityEngine;
 
 namespace Game.Module.Hall
@@ -15,6 +20,9 @@ namespace Game.Module.Hall
         skill
     }
 
+    /// <summary>
+    /// 武器或技能图标上记着它的编号和种类
+    /// </summary>
     public class WeaponTipsCol : MonoBehaviour
     {
         public int bagId;
@@ -23,21 +31,51 @@ namespace Game.Module.Hall
 
     public class ChangeSkillModule : ModuleSingleton<ChangeSkillModule>
     {
+        public override void Init()
+        {
+            InitPanel("Prefabs/UI/Hall/SkillPanel", UICanvasManager.PanelLayer.ViewLayer);
+        }
     }
 
     public class ChangeWeaponModule : ModuleSingleton<ChangeWeaponModule>
     {
+        //1 副武器 A，2 副武器 B
         public int weaponPos;
+
+        public override void Init()
+        {
+            InitPanel("Prefabs/UI/Hall/WeaponPanel", UICanvasManager.PanelLayer.ViewLayer);
+        }
     }
 
     public class StoreModule : ModuleSingleton<StoreModule>
     {
+        public override void Init()
+        {
+            InitPanel("Prefabs/UI/Hall/StorePanel", UICanvasManager.PanelLayer.ViewLayer);
+        }
     }
 
     public class TaskModule : ModuleSingleton<TaskModule>
     {
+        public override void Init()
+        {
+            InitPanel("Prefabs/UI/Hall/TaskPanel", UICanvasManager.PanelLayer.ViewLayer);
+        }
+
         public void TaskResult(string _result)
         {
+            JsonData data = Singleton<HallModule>.Instance.GetData(_result);
+            if (data == null)
+            {
+                return;
+            }
+            Singleton<GameDataManager>.Instance.allTaskInfoDic.Clear();
+            foreach (TaskInfo item in JsonMapper.ToObject<List<TaskInfo>>(data.ToJson()))
+            {
+                Singleton<GameDataManager>.Instance.allTaskInfoDic[item.task_id] = item;
+            }
+            Singleton<HallModule>.Instance.a++;
         }
     }
 }
