@@ -142,6 +142,7 @@ namespace Game.GameModule
                     bestAngle = a;
                 }
             }
+            LogController.Log(this, "最佳角度 " + bestAngle);
             myGameHpPanel.ShowBestAngle(bestAngle);
         }
 

@@ -147,6 +147,7 @@ namespace Game.Module.Player
                     return;
                 }
                 Stop();
+                LogFramework.LogController.Log(this, "武器落地 " + transform.position);
                 UseTail(false);
                 module.AddGroundArrow(this);
                 if (IsLast())

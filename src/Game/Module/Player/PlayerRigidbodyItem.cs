@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Game.Module.Player
 {
     /// <summary>
-    /// 身体的一个部位：布娃娃时交给物理，其余时候回到动画的位置
+    /// 身体的一个部位：布娃娃时受重力，其余时候是运动学刚体，回到动画的位置
     /// </summary>
     public class PlayerRigidbodyItem : MonoBehaviour
     {
@@ -29,9 +29,13 @@ namespace Game.Module.Player
 
         public void SetMyState(AnimationType _type)
         {
-            myRig.simulated = _type == AnimationType.Animation_None;
-            if (_type != AnimationType.Animation_None)
+            if (_type == AnimationType.Animation_None)
             {
+                myRig.bodyType = RigidbodyType2D.Dynamic;
+            }
+            else
+            {
+                myRig.bodyType = RigidbodyType2D.Kinematic;
                 ResetMyPos();
             }
         }
