@@ -6,10 +6,6 @@ using System.Threading;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 
     public class Object
     {
@@ -30,16 +26,9 @@ namespace UnityEngine
 
         internal Object CloneAsset() { var c = (Object)MemberwiseClone(); c.id = Interlocked.Increment(ref lastId); c.name = name + "(Clone)"; return c; }
 
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object => (T)Instantiate((Object)original, parent, worldSpace);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+        // Clones the whole hierarchy (name + "(Clone)"), then Awake/OnEnable on its active behaviours.
+        public static T Instantiate<T>(T original, Transform parent = null, bool worldSpace = false) where T : Object => (T)Cloner.Instantiate(original, parent, worldSpace, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
 
         // Deferred to the end of the frame (or t seconds later), like Unity.
         public static void Destroy(Object obj, float t = 0f)
@@ -54,7 +43,6 @@ namespace UnityEngine
             var g = target as GameObject ?? (target as Component)?.gameObject;
             if (g != null) g.transform.root.gameObject.keep = true;
         }
-        public static T FindObjectOfType<T>() where T : Object { var l = FindObjectsOfType<T>(); return l.Length > 0 ? l[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
@@ -73,7 +61,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public bool TryGetComponent<T>(out T c) => go.TryGetComponent(out c);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
@@ -122,7 +109,6 @@ namespace UnityEngine
         public void CancelInvoke() => PlayerLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this));
         public void CancelInvoke(string methodName) => PlayerLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && t.method == methodName);
         public bool IsInvoking(string methodName) => PlayerLoop.timers.Exists(t => ReferenceEquals(t.owner, this) && t.method == methodName);
-        public bool IsInvoking() => PlayerLoop.timers.Exists(t => ReferenceEquals(t.owner, this));
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -209,7 +195,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() => GetComponent(typeof(T)) is T c ? c : default;
-        public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
@@ -256,6 +241,5 @@ namespace UnityEngine
             return l.ToArray();
         }
         public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 }

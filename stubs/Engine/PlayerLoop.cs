@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the frame loop (PlayerLoop, stand-in only), Time, scenes.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
 
 namespace UnityEngine
@@ -52,8 +51,6 @@ namespace UnityEngine
         {
             EnsureStarted();
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
-            Time.unscaledTime += deltaTime;
             float dt = deltaTime * Time.timeScale;
             Time.frameDelta = dt;
             Time.time += dt;
@@ -64,7 +61,6 @@ namespace UnityEngine
             {
                 fixedAccum -= fdt;
                 Time.inFixedStep = true;
-                Time.fixedTime += fdt;
                 Broadcast("FixedUpdate");
                 Physics2D.Simulate(fdt);
                 Time.inFixedStep = false;
@@ -72,7 +68,7 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             TickTimers();
-            DG.Tweening.DOTween.Tick(dt, deltaTime);
+            DG.Tweening.DOTween.Tick(dt);
             Broadcast("LateUpdate");
             ProcessDestroys();
             Input.EndFrame();
@@ -236,21 +232,14 @@ namespace UnityEngine
     {
         internal static float frameDelta;
         internal static bool inFixedStep;
-        static readonly Stopwatch clock = Stopwatch.StartNew();
         public static float time { get; internal set; }
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => time - SceneManagement.SceneManager.loadTime;
         internal static void ResetAll()
         {
-            frameDelta = 0; inFixedStep = false; time = 0; fixedTime = 0; unscaledDeltaTime = 0; unscaledTime = 0;
-            fixedDeltaTime = 0.02f; timeScale = 1; frameCount = 0;
+            frameDelta = 0; inFixedStep = false; time = 0; fixedDeltaTime = 0.02f; timeScale = 1; frameCount = 0;
         }
     }
 }
@@ -266,7 +255,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static string active = "";
-        internal static float loadTime;
 
         // Destroys every root object not kept by DontDestroyOnLoad at once, then makes the new scene's "Main Camera".
         public static void LoadScene(string sceneName)
@@ -274,10 +262,9 @@ namespace UnityEngine.SceneManagement
             Debug.Log("[Scene] LoadScene " + sceneName);
             foreach (var g in PlayerLoop.roots.ToArray()) if (!g.keep) PlayerLoop.DestroyNow(g);
             active = sceneName;
-            loadTime = Time.time;
             PlayerLoop.MakeCamera();
         }
         public static Scene GetActiveScene() => new Scene { name = active };
-        internal static void ResetAll() { active = ""; loadTime = 0; }
+        internal static void ResetAll() => active = "";
     }
 }

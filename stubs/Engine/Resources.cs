@@ -166,7 +166,7 @@ namespace UnityEngine
                     basePath = Unquote(text.Substring(5).Trim());
                     continue;
                 }
-                var tokens = Tokenize(text);
+                var tokens = Split(text, ' ').FindAll(x => x.Length > 0);
                 var node = new Node { name = Unquote(tokens[0]), line = lineNo };
                 int i = 1;
                 while (i < tokens.Count)
@@ -197,8 +197,8 @@ namespace UnityEngine
             }
         }
 
-        // Splits on spaces outside quotes; quotes stay in the tokens (values are unquoted once their type is known).
-        static List<string> Tokenize(string s)
+        // Splits on sep outside quotes; quotes stay in the parts (values are unquoted once their type is known).
+        static List<string> Split(string s, char sep)
         {
             var list = new List<string>();
             var sb = new StringBuilder();
@@ -208,10 +208,9 @@ namespace UnityEngine
                 char c = s[i];
                 if (q && c == '\\' && i + 1 < s.Length) { sb.Append(c).Append(s[++i]); continue; }
                 if (c == '"') q = !q;
-                if (c == ' ' && !q) { if (sb.Length > 0) { list.Add(sb.ToString()); sb.Clear(); } continue; }
-                sb.Append(c);
+                if (c == sep && !q) { list.Add(sb.ToString()); sb.Clear(); } else sb.Append(c);
             }
-            if (sb.Length > 0) list.Add(sb.ToString());
+            list.Add(sb.ToString());
             return list;
         }
 
@@ -226,23 +225,6 @@ namespace UnityEngine
                 else sb.Append(s[i]);
             }
             return sb.ToString();
-        }
-
-        static List<string> SplitList(string s)
-        {
-            var parts = new List<string>();
-            var sb = new StringBuilder();
-            bool q = false;
-            for (int i = 0; i < s.Length; i++)
-            {
-                char c = s[i];
-                if (q && c == '\\' && i + 1 < s.Length) { sb.Append(c).Append(s[++i]); continue; }
-                if (c == '"') q = !q;
-                if (c == ',' && !q) { parts.Add(sb.ToString()); sb.Clear(); continue; }
-                sb.Append(c);
-            }
-            parts.Add(sb.ToString());
-            return parts;
         }
 
         void Create(Node node)
@@ -346,7 +328,7 @@ namespace UnityEngine
             }
         }
 
-        static float[] Floats(string s) => SplitList(s).Select(x => float.Parse(x.Trim(), CultureInfo.InvariantCulture)).ToArray();
+        static float[] Floats(string s) => Split(s, ',').Select(x => float.Parse(x.Trim(), CultureInfo.InvariantCulture)).ToArray();
 
         object Convert(string raw, Type type, object current)
         {
@@ -359,7 +341,7 @@ namespace UnityEngine
             }
             if (type.IsArray)
             {
-                var items = SplitList(raw);
+                var items = Split(raw, ',');
                 var a = Array.CreateInstance(type.GetElementType(), items.Count);
                 for (int i = 0; i < items.Count; i++) a.SetValue(Convert(items[i], type.GetElementType(), null), i);
                 return a;
@@ -367,7 +349,7 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var l = (IList)Activator.CreateInstance(type);
-                foreach (var item in SplitList(raw)) l.Add(Convert(item, type.GetGenericArguments()[0], null));
+                foreach (var item in Split(raw, ',')) l.Add(Convert(item, type.GetGenericArguments()[0], null));
                 return l;
             }
             var s = Unquote(raw);
@@ -399,7 +381,7 @@ namespace UnityEngine
         // path:Component.Method, comma separated; without "path:" the root.
         void AddCalls(UnityEventBase e, string raw)
         {
-            foreach (var item in SplitList(raw))
+            foreach (var item in Split(raw, ','))
             {
                 var s = Unquote(item);
                 int colon = s.LastIndexOf(':'), dot = s.LastIndexOf('.');

@@ -3,26 +3,19 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text;
+using System.Linq;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-        public static void Log(object message) => Console.WriteLine(message ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => Console.WriteLine("[Warning] " + (message ?? "Null"));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogError(object message) => Console.WriteLine("[Error] " + (message ?? "Null"));
-        public static void LogError(object message, Object context) => LogError(message);
+        public static void Log(object message, Object context = null) => Console.WriteLine(message ?? "Null");
+        public static void LogWarning(object message, Object context = null) => Console.WriteLine("[Warning] " + (message ?? "Null"));
+        public static void LogError(object message, Object context = null) => Console.WriteLine("[Error] " + (message ?? "Null"));
         public static void LogException(Exception e) => LogError(e);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float duration = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c = default, float duration = 0) { }
     }
 
     // Orthographic: pixels per unit = Screen.height / (2 * orthographicSize), the camera at the screen's centre.
@@ -30,8 +23,6 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public bool orthographic = true;
-        public Color backgroundColor = Color.black;
-        public float depth;
         public static Camera main
         {
             get
@@ -58,7 +49,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi => 320;
         public static int sleepTimeout { get; set; }
     }
     public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
@@ -79,12 +69,13 @@ namespace UnityEngine
         internal static void ResetAll() { EndFrame(); Array.Clear(held); mousePosition = Vector3.zero; }
     }
 
-    // In memory; with FilePath set (by the player) it is loaded from and written to that file on every change.
+    // In memory; with FilePath set (by the player) it is loaded from and written to that JSON file on every change.
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> data = new Dictionary<string, object>();
         static string filePath;
         internal const string DeviceKey = "unity.deviceUniqueIdentifier";
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
         public static string FilePath
         {
@@ -96,29 +87,13 @@ namespace UnityEngine
                     filePath = value;
                     data.Clear();
                     if (value == null || !File.Exists(value)) return;
-                    foreach (var line in File.ReadAllLines(value))
+                    foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(value)))
                     {
-                        var p = line.Split('\t');
-                        if (p.Length != 3) continue;
-                        var key = Unescape(p[1]);
-                        if (p[0] == "int") data[key] = int.Parse(p[2], CultureInfo.InvariantCulture);
-                        else if (p[0] == "float") data[key] = float.Parse(p[2], CultureInfo.InvariantCulture);
-                        else data[key] = Unescape(p[2]);
+                        var v = kv.Value.Substring(2);
+                        data[kv.Key] = kv.Value[0] == 'i' ? int.Parse(v, Inv) : kv.Value[0] == 'f' ? float.Parse(v, Inv) : (object)v;
                     }
                 }
             }
-        }
-        static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-        static string Unescape(string s)
-        {
-            var sb = new StringBuilder();
-            for (int i = 0; i < s.Length; i++)
-            {
-                if (s[i] != '\\' || i + 1 == s.Length) { sb.Append(s[i]); continue; }
-                char c = s[++i];
-                sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
-            }
-            return sb.ToString();
         }
         static void Put(string key, object v) { lock (data) { data[key] = v; Save(); } }
         static T Get<T>(string key, T def) { lock (data) return data.TryGetValue(key, out var v) && v is T t ? t : def; }
@@ -145,34 +120,21 @@ namespace UnityEngine
         public static void Save()
         {
             lock (data)
-            {
-                if (filePath == null) return;
-                var sb = new StringBuilder();
-                foreach (var kv in data)
-                {
-                    string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
-                    string val = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : kv.Value is int n ? n.ToString(CultureInfo.InvariantCulture) : Escape((string)kv.Value);
-                    sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(val).Append('\n');
-                }
-                File.WriteAllText(filePath, sb.ToString());
-            }
+                if (filePath != null)
+                    File.WriteAllText(filePath, JsonSerializer.Serialize(data.ToDictionary(kv => kv.Key,
+                        kv => (kv.Value is int ? "i:" : kv.Value is float ? "f:" : "s:") + Convert.ToString(kv.Value, Inv))));
         }
         internal static void ResetAll() { lock (data) { data.Clear(); filePath = null; } }
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string version => "1.0";
-        public static string persistentDataPath => Path.Combine(Path.GetTempPath(), "unity-standin");
         public static bool quitRequested { get; private set; }
         public static void Quit() { Debug.Log("[Application] Quit"); quitRequested = true; }
         public static void OpenURL(string url) => Debug.Log("[Application] OpenURL " + url);
@@ -191,8 +153,6 @@ namespace UnityEngine
                 return id;
             }
         }
-        public static string deviceModel => "Stand-in device";
-        public static string operatingSystem => "Android OS (stand-in)";
     }
 
     // A real ICMP echo, sent in the background.
@@ -228,22 +188,17 @@ namespace UnityEngine
         static AndroidJavaClass() => ResetReadings();
         internal static void ResetReadings()
         {
-            lock (Readings)
-            {
-                Readings.Clear();
-                Readings["getBatteryLevel"] = 100;
-                Readings["getBatteryState"] = 2;
-                Readings["getSignalStrength"] = 4;
-                Readings["getWifiStrength"] = 4;
-            }
+            Readings.Clear();
+            Readings["getBatteryLevel"] = 100;
+            Readings["getBatteryState"] = 2;
+            Readings["getSignalStrength"] = 4;
+            Readings["getWifiStrength"] = 4;
         }
         public string className { get; }
         public AndroidJavaClass(string className) => this.className = className;
         public T CallStatic<T>(string methodName, params object[] args)
         {
-            int v;
-            lock (Readings)
-                if (!Readings.TryGetValue(methodName, out v)) { Debug.LogWarning("AndroidJavaClass: no reading " + methodName); return default; }
+            if (!Readings.TryGetValue(methodName, out int v)) { Debug.LogWarning("AndroidJavaClass: no reading " + methodName); return default; }
             return (T)Convert.ChangeType(v, typeof(T), CultureInfo.InvariantCulture);
         }
         public void CallStatic(string methodName, params object[] args) => Debug.Log("[Android] " + className + "." + methodName);
@@ -253,7 +208,6 @@ namespace UnityEngine
     // Records the state it was told to play.
     public class Animator : Behaviour
     {
-        public float speed = 1f;
         public string currentStateName { get; private set; } = "";
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0) => currentStateName = stateName;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0) => currentStateName = stateName;
@@ -268,23 +222,19 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1f;
+        public bool loop, mute;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; Debug.Log("[Audio] Play " + (clip != null ? clip.name : "(none)")); }
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
         public void PlayOneShot(AudioClip c, float volumeScale = 1f) => Debug.Log("[Audio] PlayOneShot " + (c != null ? c.name : "(none)"));
     }
-
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture2D : Object
     {
         public int width { get; private set; }
         public int height { get; private set; }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         // Reads the size from a PNG header; anything else is refused.
         public bool LoadImage(byte[] data, bool markNonReadable = false)
         {
@@ -311,7 +261,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
     public class SpriteRenderer : Renderer
     {
@@ -319,18 +268,11 @@ namespace UnityEngine
         public Color color = Color.white;
         public bool flipX, flipY;
     }
-    public class TrailRenderer : Renderer
-    {
-        public float time = 5f;
-        public bool emitting = true;
-        public void Clear() { }
-    }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
-        public Camera worldCamera;
         public int sortingOrder;
     }
 }

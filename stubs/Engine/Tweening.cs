@@ -7,14 +7,11 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
-
     public abstract class Tween
     {
-        internal float elapsed = -1, delay, duration;
-        internal bool killed, nested, unscaled;
+        internal float elapsed = -1, duration;
+        internal bool killed;
         internal TweenCallback onComplete;
-        internal Ease ease = Ease.OutQuad;
         internal object target;
 
         public void Kill(bool complete = false)
@@ -32,31 +29,17 @@ namespace DG.Tweening
         }
         public bool IsActive() => !killed;
 
-        // Moves on by dt; true once finished.
+        // Moves on by dt (a new tween starts at 0); true once finished.
         internal bool Advance(float dt)
         {
             float prev = elapsed;
-            elapsed = elapsed < 0 ? (float.IsInfinity(dt) ? dt : Math.Max(dt, 0)) : elapsed + dt;
-            float end = delay + duration;
-            GoTo(Math.Max(prev, 0) - delay, Math.Min(elapsed, end) - delay, prev < 0);
-            return elapsed >= end;
+            elapsed = Math.Max(prev, 0) + Math.Max(dt, 0);
+            GoTo(Math.Max(prev, 0), Math.Min(elapsed, duration), prev < 0);
+            return elapsed >= duration;
         }
         internal abstract void GoTo(float from, float to, bool first);
 
         internal static void Fire(TweenCallback cb) { if (cb != null) PlayerLoop.Call(() => cb()); }
-
-        internal float Eased(float t)
-        {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-                case Ease.InBack: return 2.70158f * t * t * t - 1.70158f * t * t;
-                case Ease.OutBack: { float u = t - 1; return 1 + 2.70158f * u * u * u + 1.70158f * u * u; }
-                default: return 1 - (1 - t) * (1 - t);
-            }
-        }
     }
 
     public sealed class Tweener : Tween
@@ -69,18 +52,17 @@ namespace DG.Tweening
         {
             this.target = target; this.getter = getter; this.setter = setter; this.to = to; this.duration = duration;
         }
+        static float OutQuad(float t) => 1 - (1 - t) * (1 - t);
         internal override void GoTo(float a, float b, bool first)
         {
-            if (b < 0) return;
-            if (first || a < 0) from = getter();
-            setter(Vector3.LerpUnclamped(from, to, duration <= 0 ? 1 : Eased(Mathf.Clamp01(b / duration))));
+            if (first) from = getter();
+            setter(Vector3.Lerp(from, to, duration <= 0 ? 1 : OutQuad(Mathf.Clamp01(b / duration))));
         }
     }
 
     public sealed class Sequence : Tween
     {
         readonly List<(float at, TweenCallback cb)> callbacks = new List<(float, TweenCallback)>();
-        readonly List<(float at, Tween tween)> tweens = new List<(float, Tween)>();
 
         public Sequence InsertCallback(float atPosition, TweenCallback callback)
         {
@@ -88,27 +70,9 @@ namespace DG.Tweening
             duration = Math.Max(duration, atPosition);
             return this;
         }
-        public Sequence AppendCallback(TweenCallback callback) => InsertCallback(duration, callback);
-        public Sequence AppendInterval(float interval) { duration += interval; return this; }
-        public Sequence Insert(float atPosition, Tween t)
-        {
-            DOTween.active.Remove(t);
-            t.nested = true;
-            tweens.Add((atPosition, t));
-            duration = Math.Max(duration, atPosition + t.delay + t.duration);
-            return this;
-        }
-        public Sequence Append(Tween t) => Insert(duration, t);
 
         internal override void GoTo(float a, float b, bool first)
         {
-            foreach (var (at, t) in tweens.ToArray())
-                if (!t.killed && b >= at)
-                {
-                    float local = b - at;
-                    if (t.elapsed < 0) t.Advance(local); else t.Advance(local - t.elapsed);
-                    if (t.elapsed >= t.delay + t.duration) { t.killed = true; Fire(t.onComplete); }
-                }
             foreach (var (at, cb) in callbacks.ToArray())
                 if ((at > a || first && at >= a) && at <= b && !killed) Fire(cb);
         }
@@ -126,16 +90,10 @@ namespace DG.Tweening
             foreach (var t in all) t.Kill(complete);
             return all.Length;
         }
-        public static int Kill(object target, bool complete = false)
-        {
-            var hit = active.FindAll(t => Equals(t.target, target));
-            foreach (var t in hit) { t.Kill(complete); active.Remove(t); }
-            return hit.Count;
-        }
         internal static Tweener Add(Tweener t) { active.Add(t); return t; }
 
         // Called once a frame by PlayerLoop.Step; a tween made during this tick starts on the next one.
-        internal static void Tick(float dt, float unscaledDt)
+        internal static void Tick(float dt)
         {
             foreach (var t in active.ToArray())
             {
@@ -143,7 +101,7 @@ namespace DG.Tweening
                 // Like DOTween's safe mode: a tween whose target was destroyed is dropped.
                 if (t.target is UnityEngine.Object o && o == null) { t.killed = true; continue; }
                 bool done = false;
-                PlayerLoop.Call(() => done = t.Advance(t.unscaled ? unscaledDt : dt));
+                PlayerLoop.Call(() => done = t.Advance(dt));
                 if (done && !t.killed) { t.killed = true; Tween.Fire(t.onComplete); }
             }
             active.RemoveAll(t => t.killed);
@@ -154,17 +112,11 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
     }
 
     public static class ShortcutExtensions
     {
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) => DOTween.Add(new Tweener(t, () => t.localScale, v => t.localScale = v, endValue, duration));
         public static Tweener DOScale(this Transform t, float endValue, float duration) => t.DOScale(new Vector3(endValue, endValue, endValue), duration);
-        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => DOTween.Add(new Tweener(t, () => t.position, v => t.position = v, endValue, duration));
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => DOTween.Add(new Tweener(t, () => t.localPosition, v => t.localPosition = v, endValue, duration));
-        public static int DOKill(this Component t, bool complete = false) => DOTween.Kill(t, complete);
     }
 }

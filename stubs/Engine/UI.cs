@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     // A call wired in a prefab: a method (no parameter, or one taking the event's argument) of a target component.
     internal sealed class PersistentCall
@@ -104,7 +103,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current => current_ ??= new EventSystem();
         // No UI raycasting in the stand-in: the pointer is never over UI.
         public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
     }
 
     // Entries are wired in prefabs (see Resources.cs); the player's `swipe` fires PointerDown then PointerUp.
@@ -130,9 +128,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
         public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
-        public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
-        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-        public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
     }
 }
 
@@ -145,7 +140,6 @@ namespace UnityEngine.UI
     {
         Color colorValue = Color.white;
         public virtual Color color { get => colorValue; set => colorValue = value; }
-        public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
         public virtual void SetNativeSize() { }
     }
@@ -154,11 +148,8 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         Sprite spriteValue, overrideValue;
         float fill = 1f;
-        public Type type;
-        public bool preserveAspect;
         public Sprite sprite { get => spriteValue; set => spriteValue = value; }
         public Sprite overrideSprite { get => overrideValue != null ? overrideValue : spriteValue; set => overrideValue = value; }
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
@@ -173,8 +164,6 @@ namespace UnityEngine.UI
     {
         string textValue = "";
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
-        public int fontSize = 14;
-        public bool supportRichText = true;
     }
 
     public class Selectable : UIBehaviour
@@ -198,7 +187,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         float val;
         public float minValue = 0f, maxValue = 1f;
-        public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
@@ -206,19 +194,16 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (v == val) return;
                 val = v;
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get => maxValue == minValue ? 0 : (val - minValue) / (maxValue - minValue); set => this.value = minValue + value * (maxValue - minValue); }
     }
 
     public class LayoutGroup : UIBehaviour { }
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class CanvasScaler : UIBehaviour { }
     public class GraphicRaycaster : UIBehaviour { }
 }

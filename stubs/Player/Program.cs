@@ -140,7 +140,7 @@ static class Program
             if (!Enum.TryParse<NetworkReachability>(value, out var r)) { Console.WriteLine("values: " + string.Join(", ", Enum.GetNames<NetworkReachability>())); return; }
             Application.internetReachability = r;
         }
-        else if (int.TryParse(value, out var v)) lock (AndroidJavaClass.Readings) AndroidJavaClass.Readings[reading] = v;
+        else if (int.TryParse(value, out var v)) AndroidJavaClass.Readings[reading] = v;
         else { Console.WriteLine("device <reading> <int value> | device internetReachability <NetworkReachability>"); return; }
         Console.WriteLine("device " + reading + " = " + value);
     }
