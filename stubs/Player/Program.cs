@@ -45,7 +45,7 @@ static class Program
                 if (line.Trim().Length > 0)
                 {
                     Console.WriteLine("> " + line.Trim());
-                    try { action = Run(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
+                    try { action = Run(line.Trim()); }
                     catch (Exception e) { Console.WriteLine("command failed: " + e.Message); }
                     if (action != null && !action.MoveNext()) action = null;
                 }
@@ -69,16 +69,19 @@ static class Program
     static float F(string s) => float.Parse(s, Inv);
 
     // A command runs now, or returns the frames it needs: each MoveNext comes before one frame.
-    static IEnumerator Run(string[] a)
+    // Paths are the rest of the line, so they may hold spaces ("Image (0)").
+    static IEnumerator Run(string line)
     {
+        var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string rest = line.Substring(a[0].Length).Trim();
         switch (a[0])
         {
-            case "click" when a.Length == 2: Click(a[1]); return null;
+            case "click" when a.Length >= 2: Click(rest); return null;
             case "drag" when a.Length == 5: return Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4]), 10);
             case "tap" when a.Length == 3: return Drag(F(a[1]), F(a[2]), F(a[1]), F(a[2]), 0);
-            case "swipe" when a.Length == 3: return Swipe(a[1], F(a[2]));
+            case "swipe" when a.Length >= 3: return Swipe(rest.Substring(0, rest.LastIndexOf(' ')).Trim(), F(a[a.Length - 1]));
             case "wait" when a.Length == 2: return Wait(F(a[1]));
-            case "tree" when a.Length <= 2: Tree(a.Length == 2 ? a[1] : null); return null;
+            case "tree": Tree(a.Length >= 2 ? rest : null); return null;
             case "device" when a.Length == 3: Device(a[1], a[2]); return null;
         }
         Console.WriteLine(Usage);
