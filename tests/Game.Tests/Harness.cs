@@ -124,7 +124,8 @@ namespace Game.Tests
 
         static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            string name = t.name.Replace("(Clone)", string.Empty);
+            return t.parent == null ? name : PathOf(t.parent) + "/" + name;
         }
     }
 }
