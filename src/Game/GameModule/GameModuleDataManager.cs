@@ -62,8 +62,22 @@ namespace Game.GameModule
             allPersons.Add(new GamePlayerInfo { userId = ComputerUserId, userName = "电脑", userPersonId = other, useWeaponId = data.personasDic[other].main_weapon_id });
         }
 
+        //坐左边的玩家：服务器的 Players 顺序两边一样，Players[0] 坐左边
+        public long leftUserId;
+
+        /// <summary>
+        /// 匹配结果：自己放在 0 号位，对手 1 号位；匹配到电脑就在本地打（假 PVP）
+        /// </summary>
         public void SetPersonData(bool isComputer, StartMatchingRes res)
         {
+            allPersons.Clear();
+            leftUserId = res.Players[0].UserId;
+            foreach (MatchPlayer p in res.Players)
+            {
+                allPersons.Insert(p.UserId == GameDataManager.Instance.UserId ? 0 : allPersons.Count, new GamePlayerInfo { userId = p.UserId, userName = p.UserName, userPersonId = p.PersonaId, useWeaponId = p.WeaponId });
+            }
+            GameDataManager.Instance.SetGameType(isComputer ? GameType.Game_PVE_like_PVP : GameType.Game_PVP);
+            AppSceneManager.Instance.EnterScene(isComputer ? SceneType.PVEGameScene : SceneType.PVPGameScene, false);
         }
     }
 }

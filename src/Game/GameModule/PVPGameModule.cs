@@ -1,50 +1,315 @@
+using System;
 using System.Collections.Generic;
+using DG.Tweening;
+using LitJson;
+using LogFramework;
 using UnityEngine;
+using welvabex;
+using Game.Core.Canvas;
+using Game.Core.Const;
+using Game.Core.Download;
+using Game.Core.Event;
+using Game.Core.GameData;
+using Game.Core.Music;
+using Game.Core.PopupMessage;
+using Game.Core.Resource;
+using Game.Module.Player;
 
 namespace Game.GameModule
 {
+    /// <summary>
+    /// 联网对战：自己在 0 号位；每个动作先发给服务器，两边都按广播来播放
+    /// </summary>
     public class PVPGameModule : GameModuleSingleton<PVPGameModule>
     {
         public long curAttackUserid;
+        private int attackIndex;
+        //这一击的伤害，武器全部停下后由攻击方一次上报
+        private int damage;
+        private int hitPart;
+        private bool weapEnd;
+
+        public PVPGameModule()
+        {
+            EventBus.Instance.Register(EventID.SceneExit, OnSceneExit);
+        }
+
+        private PvPGameProxy Proxy
+        {
+            get { return Singleton<PvPGameProxy>.Instance; }
+        }
+
+        private int Index(long _userId)
+        {
+            return GameModuleDataManager.Instance.allPersons[0].userId == _userId ? 0 : 1;
+        }
+
+        public override void ShowScene()
+        {
+            base.ShowScene();
+            ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameHpPanel", go =>
+            {
+                UICanvasManager.Instance.ShowPanel(ref panel, go, UICanvasManager.PanelLayer.MainLayer,
+                    UICanvasManager.PanelMode.Normal, false, false);
+                myGameHpPanel = panel.GetComponent<GameHpPanel>();
+            });
+            foreach (var _scene in new[] { "Scene_0", "Scene_0_1", "Scene_0_2" })
+            {
+                ResourcesManager.Instance.LoadAsset("Prefabs/Scene/" + _scene, go => Instantiate(go));
+            }
+            player_gs = new GameObject[2];
+            players = new PlayerRigController[2];
+            player_rs = new PlayerRotate[2];
+            for (var i = 0; i < 2; i++)
+            {
+                var person = GameModuleDataManager.Instance.allPersons[i];
+                ResourcesManager.Instance.LoadAsset("Prefabs/Players/" + GameDataManager.Instance.personasDic[person.userPersonId].persona_file, go =>
+                {
+                    player_gs[i] = Instantiate(go);
+                    players[i] = player_gs[i].GetComponent<PlayerRigController>();
+                    player_rs[i] = player_gs[i].GetComponent<PlayerRotate>();
+                });
+                players[i].SetMyDate(person.userId == GameModuleDataManager.Instance.leftUserId, person);
+            }
+            myCameraFollow = GameObject.Find("Main Camera").AddComponent<CameraFollow>();
+            mainCamera = Camera.main;
+            ShowChatToastPanel();
+            // 站位是各自随机的，以自己这边为准同步给对方
+            Proxy.SendMyPos(player_gs[0].transform.position);
+            Proxy.GameUserReady();
+        }
 
         public void LoadSceneResult()
         {
+            LogController.Log(this, "双方准备完毕");
+            StartFollow(player_gs[1].transform);
+        }
+
+        public override void ToNextGame(long userId, int gameState, int windtype)
+        {
+            if (curGameState == GameState.Game_End)
+            {
+                return;
+            }
+            curAttackUserid = userId;
+            wind_type = windtype;
+            curGameState = (GameState)gameState;
+            // 第一回合先看一眼对手，之后等被打的人站起来
+            DOTween.Sequence().InsertCallback(curGameState == GameState.Game_Start ? 2f : AppConst.StandTime + AppConst.StandToPrepare, ToNextGame);
+        }
+
+        public override void ToNextGame()
+        {
+            if (curGameState == GameState.Game_End)
+            {
+                return;
+            }
+            attackIndex = Index(curAttackUserid);
+            var _def = 1 - attackIndex;
+            ClearWeaponSplit();
+            attacking = weapEnd = false;
+            damage = hitPart = 0;
+            round++;
+            CleanGroundArrow(round);
+            players[attackIndex].PrepareForAttack(true);
+            players[_def].PrepareForBeAttack();
+            StartFollow(player_gs[attackIndex].transform);
+            anOtherPlayerPos = players[_def].transform.position;
+            myGameHpPanel.SetMeter(_def, (int)PlayerDistance());
+            myGameHpPanel.ShowCurPlayer(GameModuleDataManager.Instance.allPersons[attackIndex].userName, wind_type);
+            myGameHpPanel.SetRound(attackIndex == 0);
+            myGameHpPanel.ShowWeaponBtn(attackIndex == 0);
+            myGameHpPanel.ShowSkillBtn(attackIndex == 0);
+            myGameHpPanel.ChangeWeaponResult(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
         }
 
         public void ResetPlayerPos(long _userId, float _x, float _y)
         {
+            player_gs[Index(_userId)].transform.position = new Vector3(_x, _y, 0);
+        }
+
+        public override void ChangeWeapon(int _weapon_id)
+        {
+            Proxy.SendChangeWeapon(_weapon_id);
         }
 
         public void ChangeWeaponResult(long _userId, int _weaponId)
         {
+            var _index = Index(_userId);
+            GameModuleDataManager.Instance.allPersons[_index].useWeaponId = _weaponId;
+            players[_index].ChangeWeapon(_weaponId);
+            if (_index == 0)
+            {
+                myGameHpPanel.ChangeWeaponResult(_weaponId);
+            }
         }
 
         public void ChangeAngleResult(float _x, float _y, float _force)
         {
+            ShowAngle = Mathf.Atan2(_y, Mathf.Abs(_x)) * Mathf.Rad2Deg;
+            ShowForce = _force;
+            player_rs[attackIndex].AutoRotate(new Vector3(_x, _y, 0));
+            OnePlayerWeaponPos = players[attackIndex].CurWeaponPos();
+            OnePlayerPos = players[attackIndex].transform.position;
+            myGameHpPanel.ShowAngle(mainCamera.WorldToScreenPoint(OnePlayerPos), mainCamera.WorldToScreenPoint(OnePlayerWeaponPos), ShowAngle, ShowForce);
         }
 
         public void ThrowWeaponResult(float _x, float _y, float _force)
         {
+            ShowForce = _force;
+            HideAngle();
+            players[attackIndex].Archery(AfterWind(new Vector3(_x, _y, 0)), _force);
         }
 
         public void UseWeaponSkillResult(Vector3 _pos, int _type, Vector3 _direction)
         {
+            curArrow.transform.position = _pos;
+            curArrow.GetComponent<Rigidbody2D>().velocity = _direction;
+            curArrow.Split();
+        }
+
+        public override void LoseHp(int _hp, int bodyPart = 0)
+        {
+            base.LoseHp(_hp, bodyPart);
+            var _def = players[1 - attackIndex];
+            if (_def.isShield)
+            {
+                _hp = 0;
+                _def.LoseShield();
+            }
+            damage += _hp;
+            hitPart = bodyPart;
+        }
+
+        //武器停下：攻击方上报伤害（没打中是 0），服务器回剩余血量和下一回合
+        public override void LookatAnother(bool _isAttack)
+        {
+            if (weapEnd || curGameState == GameState.Game_End)
+            {
+                return;
+            }
+            weapEnd = true;
+            attacking = _isAttack;
+            players[attackIndex].LoseFury();
+            Proxy.SendWeapEnd(damage, hitPart);
+        }
+
+        public override void ArrowOverTheScene()
+        {
+            LookatAnother(false);
         }
 
         public void CalculateHp(int _remainderHp, int _damage)
         {
+            var _def = 1 - attackIndex;
+            PlayerInfo _info = players[_def].myPlayerInfo;
+            _info.BeHit(_info.Hp - _remainderHp);
+            myGameHpPanel.ShowLoseHp(player_gs[_def].transform.position, _damage);
+            ShowHp(_def);
+        }
+
+        private void ShowHp(int _index)
+        {
+            myGameHpPanel.HpChange(_index, players[_index].myPlayerInfo.Hp * 1f / players[_index].myPlayerInfo.MaxHp);
+        }
+
+        public override void WeaponExplode(Vector3 _pos, int _weaponId)
+        {
+            players[1 - attackIndex].WhenExplode(_pos, _weaponId);
+        }
+
+        public override void WeaponLaser(Vector3 _pos, int _weaponId)
+        {
+            players[1 - attackIndex].WhenLaser(_pos, _weaponId);
+        }
+
+        public override void UseSkill()
+        {
+            Proxy.SendUseSkill(GameDataManager.Instance.SkillId);
         }
 
         public void UseSkillResult(int _skillId, int _seed)
         {
+            players[attackIndex].UseSkill(_skillId, _seed);
+            ShowHp(attackIndex);
+        }
+
+        public override void SendOneChat(int _id)
+        {
+            Proxy.SendChat(_id);
         }
 
         public void GetChatResult(long _userId, int _id)
         {
+            ShowWords(Index(_userId), _id);
         }
 
         public void SendDeath(int _type, long _userId)
         {
+            Proxy.SendDeath(_type, _userId);
+        }
+
+        public override void GameOver(long _winUserId)
+        {
+            if (curGameState == GameState.Game_End)
+            {
+                return;
+            }
+            curGameState = GameState.Game_End;
+            EventBus.Instance.Post(EventID.CloseGameTime);
+            isWin = _winUserId == GameDataManager.Instance.UserId;
+            LogController.LogWorning(this, "游戏结束 胜利:" + isWin);
+            players[isWin ? 0 : 1].PlayOneAnim(AnimationName.AnimName_Win);
+            MusicManager.Instance.PlayFxSound(isWin ? "Audios/FxSounds/win" : "Audios/FxSounds/lose");
+            base.GameOver(isWin ? 1 : 0);
+            var formData = new Dictionary<string, string>();
+            formData.Add("user_id", GameDataManager.Instance.UserId.ToString());
+            formData.Add("game_type", "1");
+            formData.Add("is_win", isWin.ToString());
+            DownloadManager.Instance.HttpPost(AppConst.OfficalServerIP + AppConst.Url_sendTaskInfo, formData, GetGameResult);
+        }
+
+        void GetGameResult(string _result)
+        {
+            try
+            {
+                JsonParent _jsonParent = JsonMapper.ToObject<JsonParent>(_result);
+                if (_jsonParent.code == 0)
+                {
+                    myResult = JsonMapper.ToObject<GameResultObj>(_jsonParent.data.ToJson());
+                    ShowGameEndPanel();
+                }
+                else
+                {
+                    PopupMessageManager.Instance.ShowTip("获取服务器数据失败", TipPosition.Middle, 0.5f);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogController.LogWorning(this, "连接失败" + ex);
+                PopupMessageManager.Instance.ShowTip("连接失败", TipPosition.Middle, 0.5f);
+            }
+        }
+
+        public override void HideAngle()
+        {
+            myGameHpPanel.HideAngle();
+            myGameHpPanel.HideWeapon();
+        }
+
+        public override bool IsLeft()
+        {
+            return players[attackIndex].IsLeft;
+        }
+
+        public override void ShowMyMeter()
+        {
+            myGameHpPanel.SetMeter(1 - attackIndex, (int)PlayerDistance());
+        }
+
+        public override void HideMeter()
+        {
+            myGameHpPanel.HideMeters();
         }
 
         public override void ShowRound(bool _active)
@@ -53,7 +318,24 @@ namespace Game.GameModule
 
         public override List<int> CurPlayerWeapons()
         {
-            return new List<int>();
+            var _res = new List<int>();
+            var _person = GameDataManager.Instance.CurPerson();
+            foreach (var _weapon in new[] { _person.main_weapon_id, _person.other_weapon_a_id, _person.other_weapon_b_id })
+            {
+                if (_weapon != 0 && !_res.Contains(_weapon))
+                {
+                    _res.Add(_weapon);
+                }
+            }
+            // 只列出可以换的武器
+            _res.Remove(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
+            return _res;
+        }
+
+        private void OnSceneExit(EventParameters param)
+        {
+            DOTween.KillAll(false);
+            LyAds.closeAllBannerAd();
         }
     }
 }
