@@ -21,7 +21,7 @@ namespace Game.Tests
 
         static void Swipe(float dx)
         {
-            EventTrigger area = Find<EventTrigger>("HallPanel(Clone)/sldArea");
+            EventTrigger area = Find<EventTrigger>("HallPanel/sldArea");
             Input.SetMousePosition(new Vector3(400, 300));
             area.OnPointerDown(new PointerEventData());
             Input.SetMousePosition(new Vector3(400 + dx, 300));
@@ -35,14 +35,14 @@ namespace Game.Tests
             PlayerPrefs.SetInt(AppConst.Key_noob, 1);
             new GameObject("GameMain").AddComponent<GameMain>();
             Step(Frame);
-            Assert.NotNull(Find("ViewLayer/LoadingPanel(Clone)"));
-            StepUntil(() => HallModule.Instance.a == 5 && Find("HallPanel(Clone)") != null);
+            Assert.NotNull(Find("ViewLayer/LoadingPanel"));
+            StepUntil(() => HallModule.Instance.a == 5 && Find("HallPanel") != null);
             Step(0.2f);
 
-            Assert.Null(Find("LoadingPanel(Clone)"));
+            Assert.Null(Find("LoadingPanel"));
             Assert.Equal(SceneType.HallScene, AppSceneManager.Instance.CurrentSceneType);
-            Assert.StartsWith("玩家", Txt("HallPanel(Clone)/txtName"));
-            Assert.Equal("head_1", Find<Image>("HallPanel(Clone)/headImg").sprite.name);
+            Assert.StartsWith("玩家", Txt("HallPanel/txtName"));
+            Assert.Equal("head_1", Find<Image>("HallPanel/headImg").sprite.name);
             Assert.Equal("1000", Txt("txtGold"));
             Assert.Equal("10", Txt("txtDiamond"));
             Assert.Equal("等级:1", Txt("txtLv"));
@@ -50,18 +50,18 @@ namespace Game.Tests
             Assert.Equal(0f, Find<Slider>("slidExp").value);
             Assert.Equal("闪现", Txt("btnCurrentSkill/txtName"));
             Assert.Equal("红发", Txt("txtCurPersonName"));
-            Assert.Null(Find("HallPanel(Clone)/imgLock"));
+            Assert.Null(Find("HallPanel/imgLock"));
             Assert.Equal("刀", Txt("imgMainWeapon/txtName"));
             Assert.Equal("炸弹", Txt("weaponPosA/imgWeapon/txtName"));
             Assert.Equal("箭", Txt("weaponPosB/imgWeapon/txtName"));
             Assert.NotNull(Find("btnSignIn/imgBadge"));
             Assert.Null(Find("btnTask/imgBadge"));
             Assert.NotNull(Find("btnSet/imgRed"));
-            Assert.NotNull(Find("Hongfa(Clone)"));
+            Assert.NotNull(Find("Hongfa"));
 
             // 任务完成且未领取时显示红点
             Data.allTaskInfoDic[1].finished_time = 1;
-            Find<HallPanel>("HallPanel(Clone)").SetTopInfo();
+            Find<HallPanel>("HallPanel").SetTopInfo();
             Assert.NotNull(Find("btnTask/imgBadge"));
         }
 
@@ -91,19 +91,20 @@ namespace Game.Tests
             Swipe(-70);
             StepUntil(() => Data.PersonaId == 4);
             Click("btnRightChange");
+            StepUntil(() => Data.PersonaId == 1);
             Click("btnRightChange");
             StepUntil(() => Data.PersonaId == 2);
 
             Assert.Equal("蓝发", Txt("txtCurPersonName"));
-            Assert.NotNull(Find("HallPanel(Clone)/imgLock"));
+            Assert.NotNull(Find("HallPanel/imgLock"));
             Assert.Null(Find("weaponPosA"));
             Assert.Null(Find("weaponPosB"));
-            Assert.Null(Find("Hongfa(Clone)"));
-            Assert.NotNull(Find("Lanfa(Clone)"));
+            Assert.Null(Find("Hongfa"));
+            Assert.NotNull(Find("Lanfa"));
             Click("btnPVE");
-            Assert.Equal("人物未拥有,不能进行游戏", Txt("TipPanel(Clone)/Text"));
+            Assert.Equal("人物未拥有,不能进行游戏", Txt("TipPanel/Text"));
             Click("btnPVP");
-            Assert.Null(Find("MatchPanel(Clone)"));
+            Assert.Null(Find("MatchPanel"));
             Assert.Equal(SceneType.HallScene, AppSceneManager.Instance.CurrentSceneType);
         }
 
@@ -116,7 +117,7 @@ namespace Game.Tests
             for (int i = 0; i < pairs.GetLength(0); i++)
             {
                 Click(pairs[i, 0]);
-                string popup = "ViewLayer/" + pairs[i, 1] + "(Clone)";
+                string popup = "ViewLayer/" + pairs[i, 1] + "";
                 Assert.NotNull(Find(popup));
                 Click(popup + "/btnClose");
                 Assert.Null(Find(popup));
@@ -173,15 +174,15 @@ namespace Game.Tests
             StartGame();
             Click("btnSet");
             Click("btnComment");
-            Click("CommentPanel(Clone)/back/cancelBtn");
-            Transform back = Find("CommentPanel(Clone)/back").transform;
+            Click("CommentPanel/back/cancelBtn");
+            Transform back = Find("CommentPanel/back").transform;
             Assert.True(back.localScale.x < 1f);
             Step(0.4f);
-            Assert.Null(Find("CommentPanel(Clone)"));
+            Assert.Null(Find("CommentPanel"));
 
             Click("btnComment");
             Click("okBtn");
-            StepUntil(() => Find("CommentPanel(Clone)") == null);
+            StepUntil(() => Find("CommentPanel") == null);
             Assert.Equal(20, Data.Diamond);
             Assert.Equal(1000, Data.Gold);
         }
