@@ -42,7 +42,7 @@ namespace Game.Tests
         {
             EnsureServer();
             PlayerLoop.Reset();
-            foreach (Type type in typeof(GameMain).Assembly.GetTypes())
+            foreach (Type type in typeof(GameMain).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
                 foreach (Type generic in singletonTypes)
                 {
