@@ -2,6 +2,8 @@ extern alias server;
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Game.Core;
@@ -20,8 +22,6 @@ namespace Game.Tests
     /// </summary>
     public static class Harness
     {
-        public const int HttpPort = 18800;
-        public const int SocketPort = 18801;
         public const float Frame = 1 / 30f;
         static server::GameServer.Server gameServer;
 
@@ -33,8 +33,18 @@ namespace Game.Tests
             {
                 return;
             }
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", string.Format("http://127.0.0.1:{0}/", HttpPort));
-            gameServer = server::GameServer.ServerHost.Start(HttpPort, SocketPort, 2f);
+            int httpPort = FreePort();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", string.Format("http://127.0.0.1:{0}/", httpPort));
+            gameServer = server::GameServer.ServerHost.Start(httpPort, FreePort(), 2f);
+        }
+
+        static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>A new device: the engine's world, its prefs and every singleton of the game start over.</summary>
