@@ -24,7 +24,7 @@ namespace Game.Tests
 
         public Peer()
         {
-            stream = new TcpClient("127.0.0.1", SocketPort).GetStream();
+            stream = new TcpClient("127.0.0.1", Game.Module.Login.LoginModule.Instance.ServerPort).GetStream();
             new Thread(() =>
             {
                 var head = new byte[4];
@@ -69,13 +69,13 @@ namespace Game.Tests
         {
             StartGame();
             Click("btnPVP");
-            Assert.NotNull(Find("MatchPanel(Clone)"));
+            Assert.NotNull(Find("MatchPanel"));
             var peer = new Peer();
             var res = peer.Wait<StartMatchingRes>(5);
             StepUntil(() => AppSceneManager.Instance.CurrentSceneType == SceneType.PVPGameScene);
             peer.Send(8, new GameUserReadyReq { IsReady = true });
             var turn = peer.Wait<ChangeActivityUserBroadcast>(18);
-            StepUntil(() => Pvp.AttackUserId == Me && Find("GameHpPanel(Clone)/weaponBtn") != null);
+            StepUntil(() => Pvp.AttackUserId == Me && Find("GameHpPanel/weaponBtn") != null);
             Assert.False(res.IsComputer);
             return (peer, turn);
         }
@@ -89,7 +89,7 @@ namespace Game.Tests
             peer.Wait<ChangeActivityUserBroadcast>(18);
             StepUntil(() => Pvp.AttackUserId == Peer.Id);
             peer.Send(16, new CalculationDamageReq { Damage = 1000, HitPart = 2 });
-            StepUntil(() => Find("GameEndPanel(Clone)/loseBack") != null, 10);
+            StepUntil(() => Find("GameEndPanel/loseBack") != null, 10);
         }
     }
 }

@@ -47,11 +47,13 @@ namespace Game.GameModule
         public override void ShowScene()
         {
             base.ShowScene();
+            // panel 留给结算界面
             ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameHpPanel", go =>
             {
-                UICanvasManager.Instance.ShowPanel(ref panel, go, UICanvasManager.PanelLayer.MainLayer,
+                GameObject hpPanel = null;
+                UICanvasManager.Instance.ShowPanel(ref hpPanel, go, UICanvasManager.PanelLayer.MainLayer,
                     UICanvasManager.PanelMode.Normal, false, false);
-                myGameHpPanel = panel.GetComponent<GameHpPanel>();
+                myGameHpPanel = hpPanel.GetComponent<GameHpPanel>();
             });
             foreach (var _scene in new[] { "Scene_0", "Scene_0_1", "Scene_0_2" })
             {
