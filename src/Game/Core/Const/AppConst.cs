@@ -70,7 +70,7 @@ namespace Game.Core.Const
         public const float SplitAngle = 8;
         public const int GroundLayer = 11;
         public const float BodyHeight = 1.5f;
-        public const float ComputerError = 2;
+        public const float ComputerError = 4;
         public const float ComputerWait = 1.5f;
         public const int RoundTime = 15;
         public const float CameraHeight = 3;
