@@ -35,11 +35,13 @@ namespace Game.GameModule
         {
             base.ShowScene();
             attackIndex = 0;
+            // panel 留给结算界面
             ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameHpPanel", go =>
             {
-                UICanvasManager.Instance.ShowPanel(ref panel, go, UICanvasManager.PanelLayer.MainLayer,
+                GameObject hpPanel = null;
+                UICanvasManager.Instance.ShowPanel(ref hpPanel, go, UICanvasManager.PanelLayer.MainLayer,
                     UICanvasManager.PanelMode.Normal, false, false);
-                myGameHpPanel = panel.GetComponent<GameHpPanel>();
+                myGameHpPanel = hpPanel.GetComponent<GameHpPanel>();
             });
             ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0", go => Instantiate(go));
             ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0_1", go => Instantiate(go));
