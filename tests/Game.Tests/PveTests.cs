@@ -90,9 +90,12 @@ namespace Game.Tests
             Assert.Equal(GameModuleDataManager.ComputerUserId, Module.AttackUserId);
             Assert.Equal("电脑", Text("curPlayer/userId"));
             Assert.Equal("对方的回合", Text("roundBack/round_t"));
+            float best = Module.bestAngle;
             WaitTurn(3);
             Assert.Equal(Me, Module.AttackUserId);
-            Assert.Contains(Object.FindObjectsOfType<PlayerArrow>(), a => a.myRound == 2);
+            // 电脑满力度，从最佳角度加误差射击
+            Assert.Equal(1, Module.ShowForce);
+            Assert.InRange(Module.ShowAngle, best - AppConst.ComputerError, best + AppConst.ComputerError);
             Assert.True(miss != null);
             Drag(80, 0.3f);
             Harness.StepUntil(() => Module.round == 4, 15);
