@@ -110,10 +110,9 @@ namespace Game.GameModule
         //能否使用技能
         public bool CanUseWeaponSkill()
         {
-            // The flag is set on every call, so after the first call this always returns false,
-            // even when that first call was refused.
+            // Allowed once per shot, only to the local attacker; ClearWeaponSplit resets it.
             var canUse=!useWeaponSkill&&AttackUserId == GameDataManager.Instance.UserId;
-            useWeaponSkill = true;
+            useWeaponSkill |= canUse;
             return canUse;
             
         }
@@ -335,6 +334,7 @@ namespace Game.GameModule
         protected void ClearWeaponSplit()
         {
             splitNum = 0;
+            useWeaponSkill = false;
         }
 
         public void CollectWeapon()
