@@ -10,6 +10,8 @@ using Game.Core.GameData;
 using Game.Core.Resource;
 using LogFramework;
 using Game.Module.Player;
+using DG.Tweening;
+using welvabex;
 
 namespace Game.GameModule
 {
@@ -30,6 +32,7 @@ namespace Game.GameModule
 
         public override void ShowScene()
         {
+            base.ShowScene();
             ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameGuidePanel",
                 go =>
                 {
@@ -86,6 +89,9 @@ namespace Game.GameModule
             _seq.InsertCallback(2f, () =>
             {
                 StartFollow(player_gs[0].transform);
+                // 回到自己后布置第一箭，显示第一步
+                ToNextGame();
+                ShowCurrentStep();
             }
             );
         }
@@ -177,6 +183,8 @@ namespace Game.GameModule
 
         private void OnSceneExit(EventParameters param)
         {
+            DOTween.KillAll(false);
+            LyAds.closeAllBannerAd();
         }
 
         public override void ShowRound(bool _active)
@@ -216,6 +224,32 @@ namespace Game.GameModule
             OnePlayerWeaponPos = players[0].CurWeaponPos();
             myGuidePanel.ShowAngle(mainCamera.WorldToScreenPoint(players[0].transform.position),
                 mainCamera.WorldToScreenPoint(OnePlayerWeaponPos), ShowAngle, ShowForce);
+            // 第一关瞄准时提示松手发射，之后瞄准时收起提示
+            if (guide_mu == 1)
+            {
+                ShowStep1_3();
+            }
+            else
+            {
+                HideTips();
+            }
+        }
+
+        public override void LookatAnother(bool _isAttack)
+        {
+            // 武器落下：引导走下一步，再布置下一箭（回大厅时这一箭随场景退出取消）
+            DOTween.Sequence().InsertCallback(1.5f, ToNextGame);
+            ToNextStep();
+        }
+
+        public override void ArrowOverTheScene()
+        {
+            ToNextGame();
+        }
+
+        public override void WeaponExplode(Vector3 _pos, int _weaponId)
+        {
+            players[1].WhenExplode(_pos, _weaponId);
         }
 
         public override void UseSkill()
