@@ -31,11 +31,11 @@ namespace Game.Module.Player
         {
             if (_type == AnimationType.Animation_None)
             {
-                myRig.bodyType = RigidbodyType2D.Dynamic;
+                myRig.isKinematic = false;
             }
             else
             {
-                myRig.bodyType = RigidbodyType2D.Kinematic;
+                myRig.isKinematic = true;
                 ResetMyPos();
             }
         }
