@@ -30,8 +30,8 @@ namespace Game.GameModule {
         private bool seeMovie;
 
         //当前分数
-        private int appleNum;
-        private int diamondAppleNum;
+        public int appleNum;
+        public int diamondAppleNum;
         private float[] myPoss;
 
         GameObject apple_g;
