@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using Game.Core.GameData;
+using Game.GameModule;
+using Game.Module.Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.Harness;
+
+namespace Game.Tests
+{
+    public class RewardTests
+    {
+        static RewardGameModule M => RewardGameModule.Instance;
+        static string Num(string path) => Find<Text>("RewardGamePanel/" + path + "/num").text;
+        static string Txt(string path) => Find<Text>("RewardEndPanel/back/" + path).text;
+        static PlayerRigController P(string name) => Array.Find(UnityEngine.Object.FindObjectsOfType<PlayerRigController>(), p => p.name == name);
+
+        static void Enter()
+        {
+            StartGame();
+            Click("btnGold");
+            Step(2.2f);
+        }
+
+        //和 player 的 drag 一样：按下，十帧拉到终点，松开
+        static void Shoot(float x, float y)
+        {
+            Input.SetMousePosition(new Vector3(400, 300));
+            Input.PressMouse();
+            for (int i = 1; i <= 11; i++)
+            {
+                Step(Frame);
+                Input.SetMousePosition(new Vector3(400 + (x - 400) * Math.Min(i, 10) / 10, 300 + (y - 300) * Math.Min(i, 10) / 10));
+            }
+            Input.ReleaseMouse();
+        }
+
+        static void UseAllAttempts()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                M.ArrowOverTheScene();
+            }
+            Step(0.5f);
+        }
+
+        [Fact]
+        public void GoldButtonPlacesShooterTargetAppleAndThreeAttempts()
+        {
+            Enter();
+            Assert.Equal(4, GameDataManager.Instance.PersonaId);
+            Assert.Equal(-10f, P("left").transform.position.x);
+            Assert.Equal(10f, P("right").transform.position.x);
+            Vector3 apple = GameObject.Find("apple(Clone)").transform.position;
+            Assert.Equal(10f, apple.x);
+            Assert.Equal(3.8f, apple.y, 3);
+            Assert.Equal("3", Num("left"));
+        }
+
+        [Fact]
+        public void HittingTheAppleCountsItMovesTheShooterWithEffectAndSound()
+        {
+            Enter();
+            TextWriter stdout = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                Shoot(107, 236);
+                StepUntil(() => Num("apple") == "1", 8);
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+            Assert.Contains("PlayOneShot apple", log.ToString());
+            Assert.NotNull(GameObject.Find("explored_apple_red(Clone)"));
+            Assert.Contains(P("left").transform.position.x, new[] { -5f, -15f, -22f, -30f, -38f });
+            Assert.Equal("3", Num("left"));
+        }
+
+        [Fact]
+        public void BodyHitDropsAppleKnocksTargetDownAndOutOfSceneUsesAttempts()
+        {
+            Enter();
+            Shoot(105, 245);
+            StepUntil(() => Num("left") == "2", 8);
+            Step(Frame);
+            Assert.Equal(1f, GameObject.Find("apple(Clone)").GetComponent<Rigidbody2D>().gravityScale);
+            Assert.Equal(AnimationType.Animation_None, P("right").CurAnimType);
+            Step(2.6f);
+            Assert.NotEqual(AnimationType.Animation_None, P("right").CurAnimType);
+            Assert.Equal(0f, GameObject.Find("apple(Clone)").GetComponent<Rigidbody2D>().gravityScale);
+
+            M.ArrowOverTheScene();
+            Assert.Equal("1", Num("left"));
+            //最后一击飞出场景直接结束：给复活，放弃就结算
+            M.curGameState = GameState.Game_LastGame;
+            M.ArrowOverTheScene();
+            Step(0.5f);
+            Click("RelivePanel/back/giveUp");
+            StepUntil(() => Find("RewardEndPanel") != null);
+            Assert.Equal(GameState.Game_End, M.curGameState);
+        }
+
+        [Fact]
+        public void OutOfAttemptsReliveByAdThenSettleAndBackToHall()
+        {
+            Enter();
+            M.AttackApple();
+            M.LookatAnother(false);
+            Step(1.6f);
+            UseAllAttempts();
+            Click("RelivePanel/back/video");
+            Step(1f);
+            Assert.Equal("1", Num("left"));
+            M.ArrowOverTheScene();
+            StepUntil(() => Find("RewardEndPanel") != null);
+            Step(0.2f);
+            Assert.Equal("1", Txt("apple"));
+            Assert.Equal("0", Txt("diamondApple"));
+            Assert.Equal("+40 / 1040", Txt("gold"));
+            Assert.Equal("10", Txt("diamond"));
+
+            Click("RewardEndPanel/back/Main");
+            StepUntil(() => Find("HallPanel") != null);
+            Assert.Equal(1, GameDataManager.Instance.PersonaId);
+        }
+
+        [Fact]
+        public void EveryFifthRoundIsADiamondAppleCountedApart()
+        {
+            Enter();
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Null(GameObject.Find("diamondapple(Clone)"));
+                M.ToNextGame();
+                Step(Frame);
+            }
+            Assert.NotNull(GameObject.Find("diamondapple(Clone)"));
+            Assert.NotNull(Find("RewardGamePanel/diamondTip"));
+            M.AttackApple();
+            M.LookatAnother(false);
+            Assert.Equal("1", Num("diamondApple"));
+            Assert.Equal("1", Num("apple"));
+            Assert.NotNull(GameObject.Find("explored_apple_purple(Clone)"));
+            M.ToNextGame();
+            Step(Frame);
+            Assert.NotNull(GameObject.Find("apple(Clone)"));
+            Assert.Null(GameObject.Find("diamondapple(Clone)"));
+        }
+
+        [Fact]
+        public void GoldReliveIsOfferedOnceAndTheRunIsSettledOnce()
+        {
+            Enter();
+            UseAllAttempts();
+            Click("RelivePanel/back/gold");
+            Step(0.5f);
+            Assert.Null(Find("RelivePanel"));
+            Assert.Equal("1", Num("left"));
+            M.ArrowOverTheScene();
+            StepUntil(() => Find("RewardEndPanel") != null);
+            Assert.Null(Find("RelivePanel"));
+            M.GameOver(0);
+            M.ToNextGame();
+            Step(1f);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<RewardEndPanel>());
+            Assert.Equal(1, M.myResult.game_time);
+        }
+    }
+}
