@@ -24,25 +24,22 @@ namespace Game.Tests
             Step(2.2f);
         }
 
-        //和 player 的 drag 一样：按下，十帧拉到终点，松开
+        //同 player 的 drag：按下，拉到终点，松开
         static void Shoot(float x, float y)
         {
             Input.SetMousePosition(new Vector3(400, 300));
             Input.PressMouse();
-            for (int i = 1; i <= 11; i++)
-            {
-                Step(Frame);
-                Input.SetMousePosition(new Vector3(400 + (x - 400) * Math.Min(i, 10) / 10, 300 + (y - 300) * Math.Min(i, 10) / 10));
-            }
+            Step(Frame);
+            Input.SetMousePosition(new Vector3(x, y));
+            Step(Frame);
             Input.ReleaseMouse();
         }
 
         static void UseAllAttempts()
         {
-            for (int i = 0; i < 3; i++)
-            {
-                M.ArrowOverTheScene();
-            }
+            M.ArrowOverTheScene();
+            M.ArrowOverTheScene();
+            M.ArrowOverTheScene();
             Step(0.5f);
         }
 
@@ -118,7 +115,6 @@ namespace Game.Tests
             Assert.Equal("1", Num("left"));
             M.ArrowOverTheScene();
             StepUntil(() => Find("RewardEndPanel") != null);
-            Step(0.2f);
             Assert.Equal("1", Txt("apple"));
             Assert.Equal("0", Txt("diamondApple"));
             Assert.Equal("+40 / 1040", Txt("gold"));
