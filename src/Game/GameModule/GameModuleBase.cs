@@ -110,9 +110,10 @@ namespace Game.GameModule
         //能否使用技能
         public bool CanUseWeaponSkill()
         {
-            // Allowed once per shot, only to the local attacker; ClearWeaponSplit resets it.
+            // The flag is set on every call, so after the first call of a shot this returns false,
+            // even when that first call was refused; ClearWeaponSplit clears it for the next shot.
             var canUse=!useWeaponSkill&&AttackUserId == GameDataManager.Instance.UserId;
-            useWeaponSkill |= canUse;
+            useWeaponSkill = true;
             return canUse;
             
         }
