@@ -13,6 +13,7 @@ using Game.Core.GameData;
 using Game.Core.Music;
 using Game.Core.PopupMessage;
 using Game.Core.Resource;
+using Game.Core.Scene;
 using Game.Module.Player;
 
 namespace Game.GameModule
@@ -128,6 +129,11 @@ namespace Game.GameModule
         /// </summary>
         public void ShowTheBestAngle()
         {
+            // 新手引导的游戏类型也是 PVE，位移技能会调到这里
+            if (AppSceneManager.Instance.CurrentSceneType != SceneType.PVEGameScene)
+            {
+                return;
+            }
             Vector3 from = players[attackIndex].CurWeaponPos();
             Vector3 to = players[1 - attackIndex].transform.position + Vector3.up * AppConst.BodyHeight;
             float dir = players[attackIndex].IsLeft ? 1 : -1;
