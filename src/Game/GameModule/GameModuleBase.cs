@@ -110,8 +110,8 @@ namespace Game.GameModule
         //能否使用技能
         public bool CanUseWeaponSkill()
         {
-            // The flag is set on every call, so after the first call this always returns false,
-            // even when that first call was refused.
+            // The flag is set on every call, so after the first call of a shot this returns false,
+            // even when that first call was refused; ClearWeaponSplit clears it for the next shot.
             var canUse=!useWeaponSkill&&AttackUserId == GameDataManager.Instance.UserId;
             useWeaponSkill = true;
             return canUse;
@@ -335,6 +335,7 @@ namespace Game.GameModule
         protected void ClearWeaponSplit()
         {
             splitNum = 0;
+            useWeaponSkill = false;
         }
 
         public void CollectWeapon()
