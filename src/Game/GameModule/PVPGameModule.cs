@@ -1,17 +1,13 @@
-using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using LitJson;
 using LogFramework;
 using UnityEngine;
 using welvabex;
 using Game.Core.Canvas;
 using Game.Core.Const;
-using Game.Core.Download;
 using Game.Core.Event;
 using Game.Core.GameData;
 using Game.Core.Music;
-using Game.Core.PopupMessage;
 using Game.Core.Resource;
 using Game.Module.Player;
 
@@ -264,33 +260,7 @@ namespace Game.GameModule
             players[isWin ? 0 : 1].PlayOneAnim(AnimationName.AnimName_Win);
             MusicManager.Instance.PlayFxSound(isWin ? "Audios/FxSounds/win" : "Audios/FxSounds/lose");
             base.GameOver(isWin ? 1 : 0);
-            var formData = new Dictionary<string, string>();
-            formData.Add("user_id", GameDataManager.Instance.UserId.ToString());
-            formData.Add("game_type", "1");
-            formData.Add("is_win", isWin.ToString());
-            DownloadManager.Instance.HttpPost(AppConst.OfficalServerIP + AppConst.Url_sendTaskInfo, formData, GetGameResult);
-        }
-
-        void GetGameResult(string _result)
-        {
-            try
-            {
-                JsonParent _jsonParent = JsonMapper.ToObject<JsonParent>(_result);
-                if (_jsonParent.code == 0)
-                {
-                    myResult = JsonMapper.ToObject<GameResultObj>(_jsonParent.data.ToJson());
-                    ShowGameEndPanel();
-                }
-                else
-                {
-                    PopupMessageManager.Instance.ShowTip("获取服务器数据失败", TipPosition.Middle, 0.5f);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogController.LogWorning(this, "连接失败" + ex);
-                PopupMessageManager.Instance.ShowTip("连接失败", TipPosition.Middle, 0.5f);
-            }
+            PostGameResult("1");
         }
 
         public override void HideAngle()
