@@ -15,7 +15,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object o) => o == null ? destroyed : ReferenceEquals(this, o);
         public override int GetHashCode() => id;
@@ -24,24 +23,22 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        internal Object CloneAsset() { var c = (Object)MemberwiseClone(); c.id = Interlocked.Increment(ref lastId); c.name = name + "(Clone)"; return c; }
-
         // Clones the whole hierarchy (name + "(Clone)"), then Awake/OnEnable on its active behaviours.
-        public static T Instantiate<T>(T original, Transform parent = null, bool worldSpace = false) where T : Object => (T)Cloner.Instantiate(original, parent, worldSpace, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original, Transform parent = null) where T : Object => (T)Cloner.Instantiate(original, parent, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, position, rotation);
 
-        // Deferred to the end of the frame (or t seconds later), like Unity.
-        public static void Destroy(Object obj, float t = 0f)
+        // Deferred to the end of the frame, like Unity.
+        public static void Destroy(Object obj)
         {
-            if (obj == null) return;
-            if (t > 0) PlayerLoop.AddTimer(null, null, t, -1, obj);
-            else if (!PlayerLoop.destroyQueue.Contains(obj)) PlayerLoop.destroyQueue.Add(obj);
+            if (obj != null && !PlayerLoop.destroyQueue.Contains(obj)) PlayerLoop.destroyQueue.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) { if (obj != null) PlayerLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var g = target as GameObject ?? (target as Component)?.gameObject;
-            if (g != null) g.transform.root.gameObject.keep = true;
+            if (g == null) return;
+            var r = g.transform;
+            while (r.parentT != null) r = r.parentT;
+            r.go.keep = true;
         }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -56,15 +53,11 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
-        public string tag { get => go.tag; set => go.tag = value; }
         public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -104,17 +97,14 @@ namespace UnityEngine
             }
         }
 
-        public void Invoke(string methodName, float time) => PlayerLoop.AddTimer(this, methodName, time, -1, null);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddTimer(this, methodName, time, repeatRate, null);
-        public void CancelInvoke() => PlayerLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this));
+        public void Invoke(string methodName, float time) => PlayerLoop.AddTimer(this, methodName, time, -1);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddTimer(this, methodName, time, repeatRate);
         public void CancelInvoke(string methodName) => PlayerLoop.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && t.method == methodName);
-        public bool IsInvoking(string methodName) => PlayerLoop.timers.Exists(t => ReferenceEquals(t.owner, this) && t.method == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class GameObject : Object
     {
-        internal readonly List<Component> comps = new List<Component>();
+        internal readonly List<Component> comps = new();
         internal bool activeSelfValue = true, inScene, keep, destroying;
         Transform t;
 
@@ -123,9 +113,7 @@ namespace UnityEngine
         public int layer { get; set; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, !Resources.loadingTemplate) { }
-        public GameObject(string name, params Type[] components) : this(name) { foreach (var c in components) AddComponent(c); }
         internal GameObject(string name, bool scene)
         {
             this.name = name;
@@ -143,7 +131,6 @@ namespace UnityEngine
             activeSelfValue = value;
             RefreshTree();
         }
-        public bool CompareTag(string tag) => this.tag == tag;
 
         internal void RefreshTree()
         {
@@ -201,35 +188,18 @@ namespace UnityEngine
             foreach (var c in comps) if (!c.destroyed && c is T ct) l.Add(ct);
             return l.ToArray();
         }
-        void Collect<T>(bool inactive, List<T> into, bool firstOnly)
+        void Collect<T>(bool inactive, List<T> into)
         {
             if (!inactive && !activeInHierarchy) return;
-            foreach (var c in comps) if (!c.destroyed && c is T ct) { into.Add(ct); if (firstOnly) return; }
-            foreach (var ch in t.children) { ch.go.Collect(inactive, into, firstOnly); if (firstOnly && into.Count > 0) return; }
+            foreach (var c in comps) if (!c.destroyed && c is T ct) into.Add(ct);
+            foreach (var ch in t.children) ch.go.Collect(inactive, into);
         }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(includeInactive, l, true); return l.Count > 0 ? l[0] : default; }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(includeInactive, l, false); return l.ToArray(); }
-        public T GetComponentInParent<T>()
-        {
-            for (var p = t; p != null; p = p.parentT) { var c = p.go.GetComponent<T>(); if (c != null) return c; }
-            return default;
-        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(includeInactive, l); return l.ToArray(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
 
-        // Active scene objects only: by name, or by path from a root ("a/b/c").
+        // Active scene objects only, by name.
         public static GameObject Find(string name)
         {
-            PlayerLoop.EnsureStarted();
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var r in PlayerLoop.roots)
-                {
-                    if (r.name != parts[0]) continue;
-                    var f = parts.Length > 1 ? r.t.Find(parts[1]) : r.t;
-                    if (f != null && f.go.activeInHierarchy) return f.go;
-                }
-                return null;
-            }
             GameObject found = null;
             PlayerLoop.ForEachActive(g => { if (found == null && g.name == name) found = g; });
             return found;
@@ -240,6 +210,5 @@ namespace UnityEngine
             PlayerLoop.ForEachActive(g => { if (g.tag == tag) l.Add(g); });
             return l.ToArray();
         }
-        public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
     }
 }

@@ -8,14 +8,10 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
         public float gravityScale = 1f, mass = 1f;
-        public bool simulated = true, isKinematic, freezeRotation;
+        public bool simulated = true, isKinematic;
         internal Vector2 force;
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
         public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f; }
-        public void MovePosition(Vector2 p) => position = p;
         internal bool Dynamic => simulated && !isKinematic;
     }
 
@@ -23,39 +19,31 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        public Rigidbody2D attachedRigidbody
+        {
+            get { for (var t = transform; t != null; t = t.parentT) if (t.go.GetComponent<Rigidbody2D>() is Rigidbody2D r) return r; return null; }
+        }
     }
     public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
     public class CircleCollider2D : Collider2D { public float radius = 0.5f; }
 
-    public struct ContactPoint2D { public Vector2 point, normal; }
-
     public class Collision2D
     {
         public Collider2D collider, otherCollider;
-        public Rigidbody2D rigidbody, otherRigidbody;
-        public Vector2 relativeVelocity;
-        public ContactPoint2D[] contacts;
-        public ContactPoint2D GetContact(int index) => contacts[index];
+        public Rigidbody2D rigidbody;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
     }
 
     public struct RaycastHit2D
     {
-        public Vector2 point, normal;
-        public float distance;
+        public Vector2 point;
         public Collider2D collider;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0;
-        public static Vector2 gravity = new Vector2(0, -9.81f);
-        static HashSet<(int, int)> contacts = new HashSet<(int, int)>();
+        public static Vector2 gravity { get; } = new Vector2(0, -9.81f);
+        static HashSet<(int, int)> contacts = new();
 
         // A collider in world space: an axis-aligned box (a rotated box gets its bounding box) or a circle.
         struct Shape { public Collider2D c; public Rigidbody2D rb; public Vector2 center, half; public float r; public bool circle; }
@@ -104,7 +92,6 @@ namespace UnityEngine
                 if (!b.isKinematic) b.velocity += (gravity * b.gravityScale + b.force / b.mass) * dt;
                 b.force = Vector2.zero;
                 b.transform.position = starts[i] + (Vector3)(b.velocity * dt);
-                if (!b.freezeRotation && b.angularVelocity != 0) b.transform.Rotate(0, 0, b.angularVelocity * dt);
                 fall[b] = b.velocity.y * dt;
             }
 
@@ -126,7 +113,6 @@ namespace UnityEngine
                 v.y = Mathf.Max(v.y, 0);
                 v.x = Mathf.MoveTowards(v.x, 0, 0.4f * -gravity.y * b.gravityScale * dt);
                 b.velocity = v;
-                b.angularVelocity = 0;
             }
             if (pushed) shapes = Shapes();
 
@@ -175,12 +161,7 @@ namespace UnityEngine
             return (p - c.center).magnitude <= c.r + skin;
         }
 
-        static Collision2D Hit(Shape self, Shape other) => new Collision2D
-        {
-            collider = other.c, otherCollider = self.c, rigidbody = other.rb, otherRigidbody = self.rb,
-            relativeVelocity = (other.rb != null ? other.rb.velocity : Vector2.zero) - (self.rb != null ? self.rb.velocity : Vector2.zero),
-            contacts = new[] { new ContactPoint2D { point = (self.center + other.center) / 2, normal = (self.center - other.center).normalized } }
-        };
+        static Collision2D Hit(Shape self, Shape other) => new Collision2D { collider = other.c, otherCollider = self.c, rigidbody = other.rb };
 
         // The collider's object and, as in Unity, the object holding its Rigidbody2D (disabled scripts too).
         static void Notify(Shape s, string message, object arg)
@@ -193,20 +174,24 @@ namespace UnityEngine
         }
 
         // A miss has point zero and no collider. Triggers are hit too, as Unity's default.
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var best = new RaycastHit2D();
             var d = direction.normalized;
+            float bestT = distance;
             if (d == Vector2.zero) return best;
             foreach (var s in Shapes())
-                if ((layerMask & (1 << s.c.gameObject.layer)) != 0 && RayShape(origin, d, s, out float t, out Vector2 n) && t <= distance && (best.collider == null || t < best.distance))
-                    best = new RaycastHit2D { point = origin + d * t, normal = n, distance = t, collider = s.c };
+                if ((layerMask & (1 << s.c.gameObject.layer)) != 0 && RayShape(origin, d, s, out float t) && t <= bestT && (best.collider == null || t < bestT))
+                {
+                    best = new RaycastHit2D { point = origin + d * t, collider = s.c };
+                    bestT = t;
+                }
             return best;
         }
 
-        static bool RayShape(Vector2 o, Vector2 d, Shape s, out float t, out Vector2 n)
+        static bool RayShape(Vector2 o, Vector2 d, Shape s, out float t)
         {
-            t = 0; n = -d;
+            t = 0;
             if (s.circle)
             {
                 var m = o - s.center;
@@ -214,7 +199,6 @@ namespace UnityEngine
                 if (c <= 0) return true;
                 if (b > 0 || disc < 0) return false;
                 t = -b - Mathf.Sqrt(disc);
-                n = (o + d * t - s.center).normalized;
                 return true;
             }
             float tmin = 0, tmax = float.PositiveInfinity;
@@ -224,13 +208,13 @@ namespace UnityEngine
                 if (Mathf.Abs(d[i]) < 1e-8f) { if (o[i] < lo || o[i] > hi) return false; continue; }
                 float t1 = (lo - o[i]) / d[i], t2 = (hi - o[i]) / d[i];
                 if (t1 > t2) (t1, t2) = (t2, t1);
-                if (t1 > tmin) { tmin = t1; n = Vector2.zero; n[i] = -Mathf.Sign(d[i]); }
+                if (t1 > tmin) tmin = t1;
                 tmax = Mathf.Min(tmax, t2);
             }
             t = tmin;
             return tmin <= tmax;
         }
 
-        internal static void ResetAll() { contacts.Clear(); gravity = new Vector2(0, -9.81f); }
+        internal static void ResetAll() => contacts.Clear();
     }
 }

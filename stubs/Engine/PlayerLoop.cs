@@ -8,11 +8,11 @@ namespace UnityEngine
     // Drives the scene: tests call Step directly, the player calls it 30 times a second.
     public static class PlayerLoop
     {
-        internal static readonly List<GameObject> roots = new List<GameObject>();
-        internal static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
-        internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<Timer> timers = new List<Timer>();
-        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+        internal static readonly List<GameObject> roots = new();
+        internal static readonly List<MonoBehaviour> startQueue = new();
+        internal static readonly List<Object> destroyQueue = new();
+        internal static readonly List<Timer> timers = new();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new();
         static bool started;
         static float fixedAccum;
         static long timerSeq;
@@ -22,7 +22,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float due, rate;
-            public Object destroyTarget;
             public long seq;
         }
 
@@ -50,8 +49,7 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             EnsureStarted();
-            Time.frameCount++;
-            float dt = deltaTime * Time.timeScale;
+            float dt = deltaTime;
             Time.frameDelta = dt;
             Time.time += dt;
             RunStarts();
@@ -85,14 +83,14 @@ namespace UnityEngine
             timers.Clear();
             DG.Tweening.DOTween.Clear();
             fixedAccum = 0;
-            Time.ResetAll();
+            Time.frameDelta = Time.time = 0;
+            Time.inFixedStep = false;
             Input.ResetAll();
             PlayerPrefs.ResetAll();
             Resources.ClearCache();
             Physics2D.ResetAll();
             AndroidJavaClass.ResetReadings();
             Application.ResetAll();
-            SceneManagement.SceneManager.ResetAll();
             started = false;
             EnsureStarted();
         }
@@ -158,10 +156,8 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
         }
 
-        internal static void AddTimer(MonoBehaviour owner, string method, float delay, float rate, Object destroyTarget)
-        {
-            timers.Add(new Timer { owner = owner, method = method, due = Time.time + Math.Max(0, delay), rate = rate, destroyTarget = destroyTarget, seq = ++timerSeq });
-        }
+        internal static void AddTimer(MonoBehaviour owner, string method, float delay, float rate)
+            => timers.Add(new Timer { owner = owner, method = method, due = Time.time + Math.Max(0, delay), rate = rate, seq = ++timerSeq });
 
         static void TickTimers()
         {
@@ -172,7 +168,6 @@ namespace UnityEngine
                     if (t.due <= Time.time && (next == null || t.due < next.due || (t.due == next.due && t.seq < next.seq))) next = t;
                 if (next == null) return;
                 if (next.rate > 0) next.due += next.rate; else timers.Remove(next);
-                if (next.owner is null) { Object.Destroy(next.destroyTarget); continue; }
                 if (next.owner.destroyed) { timers.Remove(next); continue; }
                 if (!Send(next.owner, next.method))
                 {
@@ -234,37 +229,20 @@ namespace UnityEngine
         internal static bool inFixedStep;
         public static float time { get; internal set; }
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
-        internal static void ResetAll()
-        {
-            frameDelta = 0; inFixedStep = false; time = 0; fixedDeltaTime = 0.02f; timeScale = 1; frameCount = 0;
-        }
+        public static float fixedDeltaTime => 0.02f;
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public bool IsValid() => true;
-    }
-
     public static class SceneManager
     {
-        static string active = "";
-
         // Destroys every root object not kept by DontDestroyOnLoad at once, then makes the new scene's "Main Camera".
         public static void LoadScene(string sceneName)
         {
             Debug.Log("[Scene] LoadScene " + sceneName);
             foreach (var g in PlayerLoop.roots.ToArray()) if (!g.keep) PlayerLoop.DestroyNow(g);
-            active = sceneName;
             PlayerLoop.MakeCamera();
         }
-        public static Scene GetActiveScene() => new Scene { name = active };
-        internal static void ResetAll() => active = "";
     }
 }

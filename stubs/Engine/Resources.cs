@@ -1,37 +1,23 @@
 // Stand-in for the Unity engine (UnityEngine): Resources.Load, reading the stand-in's plain-text prefab format.
 //
-// Prefab format (Resources/<path>.prefab):
-//   # comment                      lines starting with # (after indent) and blank lines are skipped
+// Prefab format (Resources/<path>.prefab), one object a line, two spaces of indent a level; # comments:
 //   base=Prefabs/UI/Popup          optional first line: a variant of that prefab (see below)
-//   Root | Comp field=value ...    one object a line, two spaces of indent a level; after the name, components
-//     child | Image sprite=icon    follow, each after " | ": a type name (simple or full) and field=value pairs
-//     "Image (0)" | Text text="a b"   names/values with spaces are "quoted" (\" \\ \n escapes)
-// The root object takes the file's name (as in Unity); the root line's name is only a label.
-// Values, by the type of the field or property (public or private, base classes too):
-//   string: the text; numbers; true/false; enum member names; Vector2/Vector3/Color: x,y[,z[,w]];
-//   Sprite / AudioClip: a blank one of that name; GameObject / Transform / a component type: a path below the
-//   root ("." is the root, "a/b" like Transform.Find) to that object or its component of the field's type;
-//   arrays and List<T>: comma-separated values (items=a,b,"c d");
-//   UnityEvent (Button onClick=...): comma-separated persistent calls path:Component.Method (method without
-//   parameters, or with one taking the event's argument).
-// EventTrigger keys are trigger types: down=, up=, click=, or any EventTriggerType name (PointerDown=...),
-//   each value a persistent call list as above.
-// GameObject / Transform / RectTransform entries set the object itself: active=false tag=T layer=11
-//   pos=x,y,z (local) scale=x,y,z rot=z (or x,y,z degrees, local) size=w,h (RectTransform sizeDelta).
-//   UI components (Image, Text, Button, ...) give their object a RectTransform.
-// Variant: the base prefab copied, then the lines apply to the copy: the root line's components, and lines
-//   whose name matches an existing child of the base at that place, change that object; a component type the
-//   object already has gets the listed fields set; a type derived from (or base of) one of its components
-//   replaces that component (its shared fields kept, references to it retargeted); other lines add objects.
+//   Root | Comp field=value ...    after the name, components follow, each after " | ": a type name (simple or
+//     "a b" | Text text="x y"      full) and field=value pairs; names/values with spaces are "quoted"
+// The root object takes the file's name (the root line's name is only a label). Values, by the field's or
+// property's type (private and inherited too): string, number, bool, enum member name, Vector2/Vector3 x,y[,z];
+// Sprite/AudioClip: a blank one of that name; GameObject/Transform/component: a path below the root ("." the root).
+// EventTrigger keys are EventTriggerType names (PointerDown=path:Component.Method,...).
+// GameObject/Transform entries set the object itself: active= tag= layer= pos=x,y,z scale=x,y,z (local).
+// Variant: a copy of the base; a line naming an existing child changes it; a component type the object has gets
+// the fields set, one derived from (or base of) one of its components replaces it; other lines add objects.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -39,16 +25,8 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static string root;
-        static readonly Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, GameObject> cache = new();
         internal static bool loadingTemplate;
-
-        // Defaults to <AppContext.BaseDirectory>/Resources (Game.csproj copies Resources/** to the output folder).
-        public static string Root
-        {
-            get => root ?? Path.Combine(AppContext.BaseDirectory, "Resources");
-            set { root = value; cache.Clear(); }
-        }
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
@@ -56,25 +34,23 @@ namespace UnityEngine
         {
             var go = LoadTemplate(path);
             var type = systemTypeInstance;
-            if (go == null || type == null || type == typeof(Object) || type == typeof(GameObject)) return go;
+            if (go == null || type == typeof(Object) || type == typeof(GameObject)) return go;
             if (type == typeof(Sprite))
             {
                 var img = go.GetComponent<Image>();
                 if (img != null && img.sprite != null) return img.sprite;
                 return go.GetComponent<SpriteRenderer>()?.sprite;
             }
-            if (type == typeof(AudioClip)) return go.GetComponent<AudioSource>()?.clip;
-            if (typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
-            return null;
+            return type == typeof(AudioClip) ? go.GetComponent<AudioSource>()?.clip : null;
         }
-        public static void UnloadUnusedAssets() { }
-        internal static void ClearCache() { cache.Clear(); root = null; }
+        internal static void ClearCache() => cache.Clear();
 
         internal static GameObject LoadTemplate(string path)
         {
             path = path.Replace('\\', '/').Trim().TrimStart('/');
             if (cache.TryGetValue(path, out var go)) return go;
-            var file = Path.Combine(Root, path + ".prefab");
+            // Game.csproj copies Resources/** to the output folder.
+            var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".prefab");
             if (!File.Exists(file)) { Debug.LogWarning("Resources.Load: no asset at " + path); return null; }
             bool was = loadingTemplate;
             loadingTemplate = true;
@@ -98,9 +74,8 @@ namespace UnityEngine
         sealed class Node
         {
             public string name;
-            public int line;
-            public List<(string type, List<(string key, string value)> args, int line)> specs = new List<(string, List<(string, string)>, int)>();
-            public List<Node> children = new List<Node>();
+            public List<(string type, List<(string key, string value)> args, int line)> specs = new();
+            public List<Node> children = new();
             public GameObject go;
         }
 
@@ -109,9 +84,9 @@ namespace UnityEngine
         Node rootNode;
         GameObject rootGo;
         int lineNo;
-        readonly HashSet<GameObject> fromBase = new HashSet<GameObject>();
-        readonly Dictionary<object, object> replaced = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-        readonly List<(object target, string key, string value, int line)> sets = new List<(object, string, string, int)>();
+        readonly HashSet<GameObject> fromBase = new();
+        readonly Dictionary<object, object> replaced = new(ReferenceEqualityComparer.Instance);
+        readonly List<(object target, string key, string value, int line)> sets = new();
 
         internal PrefabReader(string path, string file) { this.path = path; this.file = file; }
 
@@ -167,7 +142,7 @@ namespace UnityEngine
                     continue;
                 }
                 var tokens = Split(text, ' ').FindAll(x => x.Length > 0);
-                var node = new Node { name = Unquote(tokens[0]), line = lineNo };
+                var node = new Node { name = Unquote(tokens[0]) };
                 int i = 1;
                 while (i < tokens.Count)
                 {
@@ -203,10 +178,8 @@ namespace UnityEngine
             var list = new List<string>();
             var sb = new StringBuilder();
             bool q = false;
-            for (int i = 0; i < s.Length; i++)
+            foreach (char c in s)
             {
-                char c = s[i];
-                if (q && c == '\\' && i + 1 < s.Length) { sb.Append(c).Append(s[++i]); continue; }
                 if (c == '"') q = !q;
                 if (c == sep && !q) { list.Add(sb.ToString()); sb.Clear(); } else sb.Append(c);
             }
@@ -214,17 +187,10 @@ namespace UnityEngine
             return list;
         }
 
-        internal static string Unquote(string s)
+        static string Unquote(string s)
         {
             s = s.Trim();
-            if (s.Length < 2 || s[0] != '"' || s[s.Length - 1] != '"') return s;
-            var sb = new StringBuilder();
-            for (int i = 1; i < s.Length - 1; i++)
-            {
-                if (s[i] == '\\' && i + 1 < s.Length - 1) { char c = s[++i]; sb.Append(c == 'n' ? '\n' : c == 't' ? '\t' : c); }
-                else sb.Append(s[i]);
-            }
-            return sb.ToString();
+            return s.Length >= 2 && s[0] == '"' && s[^1] == '"' ? s[1..^1] : s;
         }
 
         void Create(Node node)
@@ -236,7 +202,6 @@ namespace UnityEngine
                 lineNo = line;
                 object target;
                 if (type == "GameObject" || type == "Transform") target = go;
-                else if (type == "RectTransform") { go.MakeRect(); target = go; }
                 else
                 {
                     var t = FindType(type) ?? throw Error("unknown component type " + type);
@@ -276,7 +241,7 @@ namespace UnityEngine
         void Set(object target, string key, string value)
         {
             if (target is GameObject g) { SetObject(g, key, value); return; }
-            if (target is EventTrigger et && TriggerType(key) is EventTriggerType id)
+            if (target is EventTrigger et && Enum.TryParse<EventTriggerType>(key, out var id))
             {
                 var entry = new EventTrigger.Entry { eventID = id };
                 AddCalls(entry.callback, value);
@@ -287,23 +252,11 @@ namespace UnityEngine
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
                 var f = t.GetField(key, all | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, Convert(value, f.FieldType, f.GetValue(target))); return; }
+                if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
                 var p = t.GetProperty(key, all | BindingFlags.DeclaredOnly);
-                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, p.CanRead ? p.GetValue(target) : null)); return; }
-                if (p != null && typeof(UnityEventBase).IsAssignableFrom(p.PropertyType)) { Convert(value, p.PropertyType, p.GetValue(target)); return; }
+                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
             }
             throw Error(target.GetType().Name + " has no field or property " + key);
-        }
-
-        static EventTriggerType? TriggerType(string key)
-        {
-            switch (key.ToLowerInvariant())
-            {
-                case "down": return EventTriggerType.PointerDown;
-                case "up": return EventTriggerType.PointerUp;
-                case "click": return EventTriggerType.PointerClick;
-            }
-            return Enum.TryParse<EventTriggerType>(key, true, out var id) && !int.TryParse(key, out _) ? id : (EventTriggerType?)null;
         }
 
         void SetObject(GameObject g, string key, string value)
@@ -314,54 +267,26 @@ namespace UnityEngine
                 case "active": g.activeSelfValue = bool.Parse(value); break;
                 case "tag": g.tag = Unquote(value); break;
                 case "layer": g.layer = int.Parse(value, CultureInfo.InvariantCulture); break;
-                case "pos": t.lp = (Vector3)Convert(value, typeof(Vector3), null); break;
-                case "scale": t.ls = (Vector3)Convert(value, typeof(Vector3), null); break;
-                case "rot":
-                    var f = Floats(value);
-                    t.lr = f.Length == 1 ? Quaternion.Euler(0, 0, f[0]) : Quaternion.Euler(f[0], f[1], f.Length > 2 ? f[2] : 0);
-                    break;
-                case "size":
-                    if (!(t is RectTransform rt)) throw Error("size needs a RectTransform");
-                    rt.sizeDelta = (Vector2)Convert(value, typeof(Vector2), null);
-                    break;
+                case "pos": t.lp = (Vector3)Convert(value, typeof(Vector3)); break;
+                case "scale": t.ls = (Vector3)Convert(value, typeof(Vector3)); break;
                 default: throw Error("unknown GameObject/Transform property " + key);
             }
         }
 
         static float[] Floats(string s) => Split(s, ',').Select(x => float.Parse(x.Trim(), CultureInfo.InvariantCulture)).ToArray();
 
-        object Convert(string raw, Type type, object current)
+        object Convert(string raw, Type type)
         {
-            if (type == typeof(string)) return Unquote(raw);
-            if (typeof(UnityEventBase).IsAssignableFrom(type))
-            {
-                var e = (UnityEventBase)(current ?? Activator.CreateInstance(type, true));
-                AddCalls(e, raw);
-                return e;
-            }
-            if (type.IsArray)
-            {
-                var items = Split(raw, ',');
-                var a = Array.CreateInstance(type.GetElementType(), items.Count);
-                for (int i = 0; i < items.Count; i++) a.SetValue(Convert(items[i], type.GetElementType(), null), i);
-                return a;
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var l = (IList)Activator.CreateInstance(type);
-                foreach (var item in Split(raw, ',')) l.Add(Convert(item, type.GetGenericArguments()[0], null));
-                return l;
-            }
             var s = Unquote(raw);
+            if (type == typeof(string)) return s;
             if (type == typeof(bool)) return bool.Parse(s);
             if (type.IsEnum) return Enum.Parse(type, s, true);
-            if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+            if (type.IsPrimitive) return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
             if (type == typeof(Vector2)) { var f = Floats(s); return new Vector2(f[0], f[1]); }
             if (type == typeof(Vector3)) { var f = Floats(s); return new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0); }
-            if (type == typeof(Color)) { var f = Floats(s); return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1); }
             if (type == typeof(Sprite)) return Sprite.Blank(s);
-            if (type == typeof(AudioClip)) return AudioClip.Blank(s);
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsInterface)
+            if (type == typeof(AudioClip)) return new AudioClip { name = s };
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var g = Resolve(s);
                 if (type == typeof(GameObject)) return g;
@@ -374,12 +299,11 @@ namespace UnityEngine
         {
             p = p.Trim();
             if (p == "." || p == "") return rootGo;
-            if (p.StartsWith("./")) p = p.Substring(2);
             return rootGo.transform.Find(p)?.gameObject ?? throw Error("no object at path " + p);
         }
 
         // path:Component.Method, comma separated; without "path:" the root.
-        void AddCalls(UnityEventBase e, string raw)
+        void AddCalls(Events.UnityEventBase e, string raw)
         {
             foreach (var item in Split(raw, ','))
             {
@@ -399,7 +323,7 @@ namespace UnityEngine
             }
         }
 
-        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        static readonly Dictionary<string, Type> types = new();
         static bool gameLoaded;
 
         // Component types by full or simple name, among all loaded assemblies (the game's Assembly-CSharp included).

@@ -6,21 +6,19 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
-        internal readonly List<Transform> children = new List<Transform>();
+        internal readonly List<Transform> children = new();
         internal Vector3 lp, ls = Vector3.one;
         internal Quaternion lr = Quaternion.identity;
 
-        public Transform parent { get => parentT; set => SetParent(value, true); }
-        public Transform root { get { var r = this; while (r.parentT != null) r = r.parentT; return r; } }
+        public Transform parent => parentT;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        public void SetParent(Transform p) => SetParent(p, true);
-        public void SetParent(Transform p, bool worldPositionStays)
+        // The world position, rotation and scale stay.
+        public void SetParent(Transform p)
         {
             if (p == null) p = null;
             if (ReferenceEquals(p, parentT)) return;
@@ -30,13 +28,10 @@ namespace UnityEngine
             if (parentT != null) parentT.children.Remove(this); else PlayerLoop.roots.Remove(go);
             parentT = p;
             if (p != null) p.children.Add(this); else if (go.inScene) PlayerLoop.AddRoot(go);
-            if (worldPositionStays)
-            {
-                position = wp;
-                rotation = wr;
-                var ps = p != null ? p.lossyScale : Vector3.one;
-                ls = new Vector3(Div(wsc.x, ps.x), Div(wsc.y, ps.y), Div(wsc.z, ps.z));
-            }
+            position = wp;
+            rotation = wr;
+            var ps = p != null ? p.lossyScale : Vector3.one;
+            ls = new Vector3(Div(wsc.x, ps.x), Div(wsc.y, ps.y), Div(wsc.z, ps.z));
             go.RefreshTree();
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
@@ -53,18 +48,10 @@ namespace UnityEngine
             }
             return cur;
         }
-        public void SetSiblingIndex(int i)
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Math.Clamp(i, 0, parentT.children.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
         public Vector3 position
         {
@@ -76,9 +63,7 @@ namespace UnityEngine
             get => parentT == null ? lr : parentT.rotation * lr;
             set => lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 w)
@@ -87,28 +72,19 @@ namespace UnityEngine
             var v = Quaternion.Inverse(rotation) * (w - position);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
     }
 
-    public class RectTransform : Transform
-    {
-        public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-    }
+    public class RectTransform : Transform { public Vector2 sizeDelta = new Vector2(100, 100); }
 
     // Objects that Instantiate copies in its own way (events keep persistent wiring only, trigger entries).
     internal interface IInstantiateClone { object CloneFor(Func<object, object> remap); }
 
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            var src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null) return original.CloneAsset();
+            var src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var root = CloneTree(src, map);
             root.name = src.name + "(Clone)";
@@ -118,7 +94,7 @@ namespace UnityEngine
             SetScene(root, scene);
             if (parent == null) PlayerLoop.AddRoot(root);
             if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
-            else if (parent == null || worldSpace) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
+            else if (parent == null) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
             root.RefreshTree();
             return (Object)map[original];
         }

@@ -14,20 +14,14 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal object target;
 
+        // Completing runs it to the end and calls OnComplete.
         public void Kill(bool complete = false)
         {
             if (killed) return;
-            if (complete) Complete();
+            if (complete) Advance(float.PositiveInfinity);
             killed = true;
+            if (complete) Fire(onComplete);
         }
-        public void Complete()
-        {
-            if (killed) return;
-            Advance(float.PositiveInfinity);
-            killed = true;
-            Fire(onComplete);
-        }
-        public bool IsActive() => !killed;
 
         // Moves on by dt (a new tween starts at 0); true once finished.
         internal bool Advance(float dt)
@@ -62,7 +56,7 @@ namespace DG.Tweening
 
     public sealed class Sequence : Tween
     {
-        readonly List<(float at, TweenCallback cb)> callbacks = new List<(float, TweenCallback)>();
+        readonly List<(float at, TweenCallback cb)> callbacks = new();
 
         public Sequence InsertCallback(float atPosition, TweenCallback callback)
         {
@@ -80,7 +74,7 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        internal static readonly List<Tween> active = new List<Tween>();
+        internal static readonly List<Tween> active = new();
 
         public static Sequence Sequence() { var s = new Sequence(); active.Add(s); return s; }
         public static int KillAll(bool complete = false)
@@ -117,6 +111,5 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) => DOTween.Add(new Tweener(t, () => t.localScale, v => t.localScale = v, endValue, duration));
-        public static Tweener DOScale(this Transform t, float endValue, float duration) => t.DOScale(new Vector3(endValue, endValue, endValue), duration);
     }
 }

@@ -6,7 +6,6 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     // A call wired in a prefab: a method (no parameter, or one taking the event's argument) of a target component.
     internal sealed class PersistentCall
@@ -30,9 +29,7 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase : IInstantiateClone
     {
-        internal List<PersistentCall> persistent = new List<PersistentCall>();
-        public int GetPersistentEventCount() => persistent.Count;
-        public abstract void RemoveAllListeners();
+        internal List<PersistentCall> persistent = new();
         internal void AddPersistent(Object target, string method) => persistent.Add(new PersistentCall { target = target, method = method });
         protected void InvokePersistent(object arg) { foreach (var p in persistent.ToArray()) p.Invoke(arg); }
         // Instantiate keeps the prefab's persistent wiring (retargeted into the copy), not listeners added at run time.
@@ -46,10 +43,9 @@ namespace UnityEngine.Events
 
     public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> calls = new List<UnityAction>();
+        readonly List<UnityAction> calls = new();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public override void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             InvokePersistent(null);
@@ -57,17 +53,10 @@ namespace UnityEngine.Events
         }
     }
 
+    // Prefab-wired calls only.
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(arg0);
-            foreach (var c in calls.ToArray()) c(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(arg0);
     }
 }
 
@@ -77,33 +66,10 @@ namespace UnityEngine.EventSystems
 
     public class UIBehaviour : MonoBehaviour { }
 
-    public enum EventTriggerType
-    {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected,
-        Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-    }
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp }
 
-    public class BaseEventData
-    {
-        public BaseEventData() { }
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position, pressPosition, delta;
-        public int pointerId;
-        public PointerEventData() { }
-        public PointerEventData(EventSystem eventSystem) { }
-    }
-
-    public class EventSystem : UIBehaviour
-    {
-        static EventSystem current_;
-        public static EventSystem current => current_ ??= new EventSystem();
-        // No UI raycasting in the stand-in: the pointer is never over UI.
-        public bool IsPointerOverGameObject() => false;
-    }
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData { }
 
     // Entries are wired in prefabs (see Resources.cs); the player's `swipe` fires PointerDown then PointerUp.
     public class EventTrigger : MonoBehaviour
@@ -113,13 +79,13 @@ namespace UnityEngine.EventSystems
         [Serializable]
         public class Entry : IInstantiateClone
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
-            public TriggerEvent callback = new TriggerEvent();
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new();
             object IInstantiateClone.CloneFor(Func<object, object> remap)
                 => new Entry { eventID = eventID, callback = (TriggerEvent)((IInstantiateClone)callback).CloneFor(remap) };
         }
 
-        public List<Entry> triggers = new List<Entry>();
+        public List<Entry> triggers = new();
 
         void Execute(EventTriggerType id, BaseEventData data)
         {
@@ -127,7 +93,6 @@ namespace UnityEngine.EventSystems
         }
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
     }
 }
 
@@ -138,72 +103,46 @@ namespace UnityEngine.UI
 
     public class Graphic : UIBehaviour
     {
-        Color colorValue = Color.white;
-        public virtual Color color { get => colorValue; set => colorValue = value; }
-        public RectTransform rectTransform => transform as RectTransform;
-        public virtual void SetNativeSize() { }
+        public Color color { get; set; } = Color.white;
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         Sprite spriteValue, overrideValue;
         float fill = 1f;
         public Sprite sprite { get => spriteValue; set => spriteValue = value; }
         public Sprite overrideSprite { get => overrideValue != null ? overrideValue : spriteValue; set => overrideValue = value; }
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
-        public override void SetNativeSize()
+        public void SetNativeSize()
         {
             var s = overrideSprite;
-            if (s != null && rectTransform != null) rectTransform.sizeDelta = s.rect.size;
+            if (s != null && transform is RectTransform rt) rt.sizeDelta = s.rect.size;
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         string textValue = "";
-        public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public string text { get => textValue; set => textValue = value ?? ""; }
     }
 
     public class Selectable : UIBehaviour
     {
-        bool interactableValue = true;
-        public Graphic targetGraphic;
-        public bool interactable { get => interactableValue; set => interactableValue = value; }
-        public Image image { get => (targetGraphic != null ? targetGraphic : GetComponent<Image>()) as Image; set => targetGraphic = value; }
-        public bool IsInteractable() => interactableValue && isActiveAndEnabled;
+        public bool interactable { get; set; } = true;
+        public Image image => GetComponent<Image>();
+        public bool IsInteractable() => interactable && isActiveAndEnabled;
     }
 
     public class Button : Selectable
     {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        ButtonClickedEvent onClickValue = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get => onClickValue; set => onClickValue = value; }
+        public UnityEvent onClick { get; } = new UnityEvent();
     }
 
     public class Slider : Selectable
     {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
         float val;
-        public float minValue = 0f, maxValue = 1f;
-        public SliderEvent onValueChanged = new SliderEvent();
-        public float value
-        {
-            get => val;
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (v == val) return;
-                val = v;
-                onValueChanged.Invoke(v);
-            }
-        }
+        public float value { get => val; set => val = Mathf.Clamp01(value); }
     }
 
-    public class LayoutGroup : UIBehaviour { }
-    public class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class CanvasScaler : UIBehaviour { }
-    public class GraphicRaycaster : UIBehaviour { }
+    public class HorizontalLayoutGroup : UIBehaviour { public float spacing; }
 }

@@ -34,7 +34,7 @@ static class Program
         var clock = Stopwatch.StartNew();
         long frame = 0;
         IEnumerator action = null;
-        while (!Application.quitRequested)
+        while (true)
         {
             // A command that ends gets its last frame before the next command is read.
             bool busy = action != null;
@@ -110,16 +110,15 @@ static class Program
     {
         var et = Find<EventTrigger>(path, b => b.isActiveAndEnabled);
         if (et == null) { Console.WriteLine("no active EventTrigger at " + path); yield break; }
-        var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        var start = new Vector3(Screen.width / 2f, Screen.height / 2f);
         Input.SetMousePosition(start);
         Input.PressMouse();
-        Guard(() => et.OnPointerDown(new PointerEventData { position = start, pressPosition = start }));
+        Guard(() => et.OnPointerDown(new PointerEventData()));
         yield return null;
-        var end = start + new Vector2(dx, 0);
-        Input.SetMousePosition(end);
+        Input.SetMousePosition(start + new Vector3(dx, 0));
         yield return null;
         Input.ReleaseMouse();
-        if (et != null) Guard(() => et.OnPointerUp(new PointerEventData { position = end, pressPosition = start, delta = end - start }));
+        if (et != null) Guard(() => et.OnPointerUp(new PointerEventData()));
         Console.WriteLine("swiped " + PathOf(et.transform) + " by " + dx.ToString(Inv));
     }
 
