@@ -75,8 +75,13 @@ namespace Game.Tests
         public void PingShowsTheServersTimeInItsColour()
         {
             ShowBar();
-            Harness.StepUntil(() => Harness.Find<Text>("ping/text").text.StartsWith("<color=#14E358>") && Time.time > 1.2f);
-            Assert.Equal("green", Shown("ping"));
+            Harness.StepUntil(() => Time.time > 1.5f);
+            // the reply's time (or 460 where this machine allows no ICMP) in the colour of its band
+            string text = Harness.Find<Text>("ping/text").text;
+            int ms = int.Parse(text.Substring(15, text.IndexOf("ms") - 15));
+            string[] band = ms < 100 ? new[] { "14E358", "green" } : ms < 250 ? new[] { "FF9F00", "yellow" } : new[] { "EC3232", "red" };
+            Assert.Equal(string.Format("<color=#{0}>{1}ms</color>", band[0], ms), text);
+            Assert.Equal(band[1], Shown("ping"));
         }
 
         [Fact]
