@@ -25,8 +25,24 @@ namespace Game.Core.Scene
     {
         public SceneType CurrentSceneType { get; private set; }
 
+        private SceneType nextScene = SceneType.None;
+
+        /// <summary>
+        /// 和 Unity 的 LoadScene 一样，场景在这一帧结束时才切换，这一帧里旧场景还在
+        /// </summary>
         public void EnterScene(SceneType type, bool isAsync)
         {
+            nextScene = type;
+        }
+
+        void LateUpdate()
+        {
+            if (nextScene == SceneType.None)
+            {
+                return;
+            }
+            SceneType type = nextScene;
+            nextScene = SceneType.None;
             EventBus.Instance.Post(EventID.SceneExit);
             SceneManager.LoadScene(type.ToString());
             CurrentSceneType = type;
