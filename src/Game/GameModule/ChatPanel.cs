@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 using Game.Core.Const;
 
-
 using Game.Core.PanelAnimation;
 
 namespace Game.GameModule

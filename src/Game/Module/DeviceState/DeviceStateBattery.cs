@@ -2,7 +2,6 @@ using UnityEngine;
 
 using UnityEngine.UI;
 
-
 using Game.Core.DeviceInfo;
 
 namespace Game.Module.DeviceState

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-
 using Game.Core.DeviceInfo;
 
 using UnityEngine.UI;
