@@ -1,13 +1,4 @@
-using System;
-using System.Collections.Generic;
-using Game.Core.Const;
-using Game.Core.Download;
-using Game.Core.GameData;
-using Game.Core.PopupMessage;
-using LitJson;
-using LogFramework;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Game.GameModule
 {
@@ -43,38 +34,6 @@ namespace Game.GameModule
         protected static void Destroy(Object obj)
         {
             Object.Destroy(obj);
-        }
-
-        //上报对战结果，返回后显示结算界面
-        protected void PostGameResult(string _gameType)
-        {
-            var formData = new Dictionary<string, string>();
-            formData.Add("user_id", GameDataManager.Instance.UserId.ToString());
-            formData.Add("game_type", _gameType);
-            formData.Add("is_win", isWin.ToString());
-            DownloadManager.Instance.HttpPost(AppConst.OfficalServerIP + AppConst.Url_sendTaskInfo, formData, GetGameResult);
-        }
-
-        private void GetGameResult(string _result)
-        {
-            try
-            {
-                JsonParent _jsonParent = JsonMapper.ToObject<JsonParent>(_result);
-                if (_jsonParent.code == 0)
-                {
-                    myResult = JsonMapper.ToObject<GameResultObj>(_jsonParent.data.ToJson());
-                    ShowGameEndPanel();
-                }
-                else
-                {
-                    PopupMessageManager.Instance.ShowTip("获取服务器数据失败", TipPosition.Middle, 0.5f);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogController.LogWorning(this, "连接失败" + ex);
-                PopupMessageManager.Instance.ShowTip("连接失败", TipPosition.Middle, 0.5f);
-            }
         }
     }
 }

@@ -1,14 +1,8 @@
-using System.Collections.Generic;
 using DG.Tweening;
 using LogFramework;
 using UnityEngine;
-using welvabex;
-using Game.Core.Canvas;
 using Game.Core.Const;
-using Game.Core.Event;
 using Game.Core.GameData;
-using Game.Core.Music;
-using Game.Core.Resource;
 using Game.Core.Scene;
 using Game.Module.Player;
 
@@ -17,51 +11,15 @@ namespace Game.GameModule
     /// <summary>
     /// 人机对战（也用于匹配到电脑的假 PVP）：自己在 0 号位，电脑在 1 号位，轮流射击
     /// </summary>
-    public class PVEGameModule : GameModuleSingleton<PVEGameModule>
+    public class PVEGameModule : BattleGameModule<PVEGameModule>
     {
         public float bestAngle;
-        //当前攻击方的位置
-        private int attackIndex;
-
-        public PVEGameModule()
-        {
-            EventBus.Instance.Register(EventID.SceneExit, OnSceneExit);
-        }
 
         public override void ShowScene()
         {
             base.ShowScene();
             attackIndex = 0;
-            // panel 留给结算界面
-            ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameHpPanel", go =>
-            {
-                GameObject hpPanel = null;
-                UICanvasManager.Instance.ShowPanel(ref hpPanel, go, UICanvasManager.PanelLayer.MainLayer,
-                    UICanvasManager.PanelMode.Normal, false, false);
-                myGameHpPanel = hpPanel.GetComponent<GameHpPanel>();
-            });
-            ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0", go => Instantiate(go));
-            ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0_1", go => Instantiate(go));
-            ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0_2", go => Instantiate(go));
-
-            player_gs = new GameObject[2];
-            players = new PlayerRigController[2];
-            player_rs = new PlayerRotate[2];
-            for (var i = 0; i < 2; i++)
-            {
-                var person = GameModuleDataManager.Instance.allPersons[i];
-                ResourcesManager.Instance.LoadAsset("Prefabs/Players/" + GameDataManager.Instance.personasDic[person.userPersonId].persona_file, go =>
-                {
-                    player_gs[i] = Instantiate(go);
-                    players[i] = player_gs[i].GetComponent<PlayerRigController>();
-                    player_rs[i] = player_gs[i].GetComponent<PlayerRotate>();
-                });
-                players[i].SetMyDate(i == 0, person);
-            }
-
-            myCameraFollow = GameObject.Find("Main Camera").AddComponent<CameraFollow>();
-            mainCamera = Camera.main;
-            ShowChatToastPanel();
+            LoadBattle(GameModuleDataManager.Instance.allPersons[0].userId);
 
             // 先看一眼对手，再回到自己开始第一回合
             StartFollow(player_gs[1].transform);
@@ -219,21 +177,6 @@ namespace Game.GameModule
             ShowHp(_def);
         }
 
-        private void ShowHp(int _index)
-        {
-            myGameHpPanel.HpChange(_index, players[_index].myPlayerInfo.Hp * 1f / players[_index].myPlayerInfo.MaxHp);
-        }
-
-        public override void WeaponExplode(Vector3 _pos, int _weaponId)
-        {
-            players[1 - attackIndex].WhenExplode(_pos, _weaponId);
-        }
-
-        public override void WeaponLaser(Vector3 _pos, int _weaponId)
-        {
-            players[1 - attackIndex].WhenLaser(_pos, _weaponId);
-        }
-
         public override void ArrowOverTheScene()
         {
             LogController.Log(this, "武器超出场景范围", ColorType.Red);
@@ -251,15 +194,8 @@ namespace Game.GameModule
             {
                 return;
             }
-            curGameState = GameState.Game_End;
-            EventBus.Instance.Post(EventID.CloseGameTime);
             // 掉进陷阱的人输，否则没血的人输
-            isWin = _userId == -2 ? players[1].IsInTrap : players[1].myPlayerInfo.Hp == 0;
-            LogController.LogWorning(this, "游戏结束 胜利:" + isWin);
-            players[isWin ? 0 : 1].PlayOneAnim(AnimationName.AnimName_Win);
-            MusicManager.Instance.PlayFxSound(isWin ? "Audios/FxSounds/win" : "Audios/FxSounds/lose");
-            base.GameOver(isWin ? 1 : 0);
-            PostGameResult("0");
+            EndGame(_userId == -2 ? players[1].IsInTrap : players[1].myPlayerInfo.Hp == 0, "0");
         }
 
         public override void SetAngleAndForce(float _angle, float _force)
@@ -269,27 +205,6 @@ namespace Game.GameModule
             OnePlayerWeaponPos = players[0].CurWeaponPos();
             OnePlayerPos = players[0].transform.position;
             myGameHpPanel.ShowAngle(mainCamera.WorldToScreenPoint(OnePlayerPos), mainCamera.WorldToScreenPoint(OnePlayerWeaponPos), ShowAngle, ShowForce);
-        }
-
-        public override void HideAngle()
-        {
-            myGameHpPanel.HideAngle();
-            myGameHpPanel.HideWeapon();
-        }
-
-        public override bool IsLeft()
-        {
-            return players[attackIndex].IsLeft;
-        }
-
-        public override void ShowMyMeter()
-        {
-            myGameHpPanel.SetMeter(1 - attackIndex, (int)PlayerDistance());
-        }
-
-        public override void HideMeter()
-        {
-            myGameHpPanel.HideMeters();
         }
 
         public override void UseSkill()
@@ -308,32 +223,6 @@ namespace Game.GameModule
         public override void SendOneChat(int _id)
         {
             ShowWords(0, _id);
-        }
-
-        public override void ShowRound(bool _active)
-        {
-        }
-
-        public override List<int> CurPlayerWeapons()
-        {
-            var _res = new List<int>();
-            var _person = GameDataManager.Instance.CurPerson();
-            foreach (var _weapon in new[] { _person.main_weapon_id, _person.other_weapon_a_id, _person.other_weapon_b_id })
-            {
-                if (_weapon != 0 && !_res.Contains(_weapon))
-                {
-                    _res.Add(_weapon);
-                }
-            }
-            // 只列出可以换的武器
-            _res.Remove(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
-            return _res;
-        }
-
-        private void OnSceneExit(EventParameters param)
-        {
-            DOTween.KillAll(false);
-            LyAds.closeAllBannerAd();
         }
     }
 }

@@ -1,14 +1,8 @@
-using System.Collections.Generic;
 using DG.Tweening;
 using LogFramework;
 using UnityEngine;
-using welvabex;
-using Game.Core.Canvas;
 using Game.Core.Const;
-using Game.Core.Event;
 using Game.Core.GameData;
-using Game.Core.Music;
-using Game.Core.Resource;
 using Game.Module.Player;
 
 namespace Game.GameModule
@@ -16,19 +10,13 @@ namespace Game.GameModule
     /// <summary>
     /// 联网对战：自己在 0 号位；每个动作先发给服务器，两边都按广播来播放
     /// </summary>
-    public class PVPGameModule : GameModuleSingleton<PVPGameModule>
+    public class PVPGameModule : BattleGameModule<PVPGameModule>
     {
         public long curAttackUserid;
-        private int attackIndex;
         //这一击的伤害，武器全部停下后由攻击方一次上报
         private int damage;
         private int hitPart;
         private bool weapEnd;
-
-        public PVPGameModule()
-        {
-            EventBus.Instance.Register(EventID.SceneExit, OnSceneExit);
-        }
 
         private PvPGameProxy Proxy
         {
@@ -43,35 +31,7 @@ namespace Game.GameModule
         public override void ShowScene()
         {
             base.ShowScene();
-            // panel 留给结算界面
-            ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameHpPanel", go =>
-            {
-                GameObject hpPanel = null;
-                UICanvasManager.Instance.ShowPanel(ref hpPanel, go, UICanvasManager.PanelLayer.MainLayer,
-                    UICanvasManager.PanelMode.Normal, false, false);
-                myGameHpPanel = hpPanel.GetComponent<GameHpPanel>();
-            });
-            foreach (var _scene in new[] { "Scene_0", "Scene_0_1", "Scene_0_2" })
-            {
-                ResourcesManager.Instance.LoadAsset("Prefabs/Scene/" + _scene, go => Instantiate(go));
-            }
-            player_gs = new GameObject[2];
-            players = new PlayerRigController[2];
-            player_rs = new PlayerRotate[2];
-            for (var i = 0; i < 2; i++)
-            {
-                var person = GameModuleDataManager.Instance.allPersons[i];
-                ResourcesManager.Instance.LoadAsset("Prefabs/Players/" + GameDataManager.Instance.personasDic[person.userPersonId].persona_file, go =>
-                {
-                    player_gs[i] = Instantiate(go);
-                    players[i] = player_gs[i].GetComponent<PlayerRigController>();
-                    player_rs[i] = player_gs[i].GetComponent<PlayerRotate>();
-                });
-                players[i].SetMyDate(person.userId == GameModuleDataManager.Instance.leftUserId, person);
-            }
-            myCameraFollow = GameObject.Find("Main Camera").AddComponent<CameraFollow>();
-            mainCamera = Camera.main;
-            ShowChatToastPanel();
+            LoadBattle(GameModuleDataManager.Instance.leftUserId);
             // 站位是各自随机的，以自己这边为准同步给对方
             Proxy.SendMyPos(player_gs[0].transform.position);
             Proxy.GameUserReady();
@@ -206,21 +166,6 @@ namespace Game.GameModule
             ShowHp(_def);
         }
 
-        private void ShowHp(int _index)
-        {
-            myGameHpPanel.HpChange(_index, players[_index].myPlayerInfo.Hp * 1f / players[_index].myPlayerInfo.MaxHp);
-        }
-
-        public override void WeaponExplode(Vector3 _pos, int _weaponId)
-        {
-            players[1 - attackIndex].WhenExplode(_pos, _weaponId);
-        }
-
-        public override void WeaponLaser(Vector3 _pos, int _weaponId)
-        {
-            players[1 - attackIndex].WhenLaser(_pos, _weaponId);
-        }
-
         public override void UseSkill()
         {
             Proxy.SendUseSkill(GameDataManager.Instance.SkillId);
@@ -253,61 +198,7 @@ namespace Game.GameModule
             {
                 return;
             }
-            curGameState = GameState.Game_End;
-            EventBus.Instance.Post(EventID.CloseGameTime);
-            isWin = _winUserId == GameDataManager.Instance.UserId;
-            LogController.LogWorning(this, "游戏结束 胜利:" + isWin);
-            players[isWin ? 0 : 1].PlayOneAnim(AnimationName.AnimName_Win);
-            MusicManager.Instance.PlayFxSound(isWin ? "Audios/FxSounds/win" : "Audios/FxSounds/lose");
-            base.GameOver(isWin ? 1 : 0);
-            PostGameResult("1");
-        }
-
-        public override void HideAngle()
-        {
-            myGameHpPanel.HideAngle();
-            myGameHpPanel.HideWeapon();
-        }
-
-        public override bool IsLeft()
-        {
-            return players[attackIndex].IsLeft;
-        }
-
-        public override void ShowMyMeter()
-        {
-            myGameHpPanel.SetMeter(1 - attackIndex, (int)PlayerDistance());
-        }
-
-        public override void HideMeter()
-        {
-            myGameHpPanel.HideMeters();
-        }
-
-        public override void ShowRound(bool _active)
-        {
-        }
-
-        public override List<int> CurPlayerWeapons()
-        {
-            var _res = new List<int>();
-            var _person = GameDataManager.Instance.CurPerson();
-            foreach (var _weapon in new[] { _person.main_weapon_id, _person.other_weapon_a_id, _person.other_weapon_b_id })
-            {
-                if (_weapon != 0 && !_res.Contains(_weapon))
-                {
-                    _res.Add(_weapon);
-                }
-            }
-            // 只列出可以换的武器
-            _res.Remove(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
-            return _res;
-        }
-
-        private void OnSceneExit(EventParameters param)
-        {
-            DOTween.KillAll(false);
-            LyAds.closeAllBannerAd();
+            EndGame(_winUserId == GameDataManager.Instance.UserId, "1");
         }
     }
 }
