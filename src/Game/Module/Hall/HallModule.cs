@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Game.Core.Canvas;
-using Game.Core.Config.TableData;
 using Game.Core.Const;
 using Game.Core.Download;
 using Game.Core.GameData;
@@ -87,49 +86,37 @@ namespace Game.Module.Hall
             a++;
         }
 
-        void PersonasResult(string _result)
+        /// <summary>
+        /// 用返回的一张表填充数据字典，成功后计数
+        /// </summary>
+        public void FillTable<TRow>(string _result, Dictionary<int, TRow> _dic, Func<TRow, int> _key)
         {
             JsonData data = GetData(_result);
             if (data == null)
             {
                 return;
             }
-            Singleton<GameDataManager>.Instance.personasDic.Clear();
-            foreach (PersonaInfo item in JsonMapper.ToObject<List<PersonaInfo>>(data.ToJson()))
+            _dic.Clear();
+            foreach (TRow item in JsonMapper.ToObject<List<TRow>>(data.ToJson()))
             {
-                Singleton<GameDataManager>.Instance.personasDic[item.persona_id] = item;
+                _dic[_key(item)] = item;
             }
             a++;
+        }
+
+        void PersonasResult(string _result)
+        {
+            FillTable(_result, Singleton<GameDataManager>.Instance.personasDic, item => item.persona_id);
         }
 
         void WeaponsResult(string _result)
         {
-            JsonData data = GetData(_result);
-            if (data == null)
-            {
-                return;
-            }
-            Singleton<GameDataManager>.Instance.weaponsDic.Clear();
-            foreach (WeaponInfo item in JsonMapper.ToObject<List<WeaponInfo>>(data.ToJson()))
-            {
-                Singleton<GameDataManager>.Instance.weaponsDic[item.weapon_id] = item;
-            }
-            a++;
+            FillTable(_result, Singleton<GameDataManager>.Instance.weaponsDic, item => item.weapon_id);
         }
 
         void SkillsResult(string _result)
         {
-            JsonData data = GetData(_result);
-            if (data == null)
-            {
-                return;
-            }
-            Singleton<GameDataManager>.Instance.skillDic.Clear();
-            foreach (SkillInfo item in JsonMapper.ToObject<List<SkillInfo>>(data.ToJson()))
-            {
-                Singleton<GameDataManager>.Instance.skillDic[item.skill_id] = item;
-            }
-            a++;
+            FillTable(_result, Singleton<GameDataManager>.Instance.skillDic, item => item.skill_id);
         }
 
         /// <summary>

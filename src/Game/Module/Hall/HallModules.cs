@@ -1,9 +1,6 @@
-using System.Collections.Generic;
 using Game.Core.Canvas;
-using Game.Core.Config.TableData;
 using Game.Core.GameData;
 using Game.Core.XLua;
-using LitJson;
 using UnityEngine;
 
 namespace Game.Module.Hall
@@ -65,17 +62,7 @@ namespace Game.Module.Hall
 
         public void TaskResult(string _result)
         {
-            JsonData data = Singleton<HallModule>.Instance.GetData(_result);
-            if (data == null)
-            {
-                return;
-            }
-            Singleton<GameDataManager>.Instance.allTaskInfoDic.Clear();
-            foreach (TaskInfo item in JsonMapper.ToObject<List<TaskInfo>>(data.ToJson()))
-            {
-                Singleton<GameDataManager>.Instance.allTaskInfoDic[item.task_id] = item;
-            }
-            Singleton<HallModule>.Instance.a++;
+            Singleton<HallModule>.Instance.FillTable(_result, Singleton<GameDataManager>.Instance.allTaskInfoDic, item => item.task_id);
         }
     }
 }
