@@ -65,6 +65,17 @@ namespace Game.GameModule
             ShowChatToastPanel();
         }
 
+        //界面上显示这一回合：对手的距离、攻击方和风、自己回合的按钮、自己的武器
+        protected void ShowTurn(int _def)
+        {
+            myGameHpPanel.SetMeter(_def, (int)PlayerDistance());
+            myGameHpPanel.ShowCurPlayer(GameModuleDataManager.Instance.allPersons[attackIndex].userName, wind_type);
+            myGameHpPanel.SetRound(attackIndex == 0);
+            myGameHpPanel.ShowWeaponBtn(attackIndex == 0);
+            myGameHpPanel.ShowSkillBtn(attackIndex == 0);
+            myGameHpPanel.ChangeWeaponResult(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
+        }
+
         protected void ShowHp(int _index)
         {
             myGameHpPanel.HpChange(_index, players[_index].myPlayerInfo.Hp * 1f / players[_index].myPlayerInfo.MaxHp);

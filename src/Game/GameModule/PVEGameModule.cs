@@ -70,12 +70,7 @@ namespace Game.GameModule
             OnePlayerPos = players[attackIndex].transform.position;
             OnePlayerWeaponPos = players[attackIndex].CurWeaponPos();
 
-            myGameHpPanel.SetMeter(_def, (int)PlayerDistance());
-            myGameHpPanel.ShowCurPlayer(GameModuleDataManager.Instance.allPersons[attackIndex].userName, wind_type);
-            myGameHpPanel.SetRound(attackIndex == 0);
-            myGameHpPanel.ShowWeaponBtn(attackIndex == 0);
-            myGameHpPanel.ShowSkillBtn(attackIndex == 0);
-            myGameHpPanel.ChangeWeaponResult(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
+            ShowTurn(_def);
         }
 
         /// <summary>

@@ -73,12 +73,7 @@ namespace Game.GameModule
             players[_def].PrepareForBeAttack();
             StartFollow(player_gs[attackIndex].transform);
             anOtherPlayerPos = players[_def].transform.position;
-            myGameHpPanel.SetMeter(_def, (int)PlayerDistance());
-            myGameHpPanel.ShowCurPlayer(GameModuleDataManager.Instance.allPersons[attackIndex].userName, wind_type);
-            myGameHpPanel.SetRound(attackIndex == 0);
-            myGameHpPanel.ShowWeaponBtn(attackIndex == 0);
-            myGameHpPanel.ShowSkillBtn(attackIndex == 0);
-            myGameHpPanel.ChangeWeaponResult(GameModuleDataManager.Instance.allPersons[0].useWeaponId);
+            ShowTurn(_def);
         }
 
         public void ResetPlayerPos(long _userId, float _x, float _y)
