@@ -95,6 +95,20 @@ namespace Game.Tests
         public void BothMatchIntoOneGameAndTheFirstPlayerStarts() => Match();
 
         [Fact]
+        public void APositionThatComesWithTheMatchWaitsForTheScene()
+        {
+            StartGame();
+            Click("btnPVP");
+            var peer = new Peer();
+            peer.Send(21, new SynchronizationPositionReq { PositionX = 15, UserId = Peer.Id });
+            // 匹配结果和对手的站位在同一帧里处理
+            System.Threading.Thread.Sleep(300);
+            StepUntil(() => AppSceneManager.Instance.CurrentSceneType == SceneType.PVPGameScene);
+            Step(Frame);
+            Assert.Equal(15, Find("right").transform.position.x);
+        }
+
+        [Fact]
         public void TheAttackersActionsPlayOnBoth()
         {
             var peer = Match();
@@ -136,6 +150,9 @@ namespace Game.Tests
             Singleton<PvPGameProxy>.Instance.SendWeapEnd(500);
             peer.Send(16, new CalculationDamageReq { Damage = 20 });
             peer.Wait<ChangeActivityUserBroadcast>(18);
+            // its own copy of the peer's weapon lands after the next turn is known: not its shot
+            StepUntil(() => Hp(0) == 0.8f);
+            Pvp.LookatAnother(false);
             StepUntil(() => Hp(0) == 0.8f && Pvp.AttackUserId == Me);
             Pvp.LoseHp(100);
             Pvp.LookatAnother(true);

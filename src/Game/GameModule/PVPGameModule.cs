@@ -49,11 +49,14 @@ namespace Game.GameModule
             {
                 return;
             }
-            curAttackUserid = userId;
             wind_type = windtype;
             curGameState = (GameState)gameState;
-            // 第一回合先看一眼对手，之后等被打的人站起来
-            DOTween.Sequence().InsertCallback(curGameState == GameState.Game_Start ? 2f : AppConst.StandTime + AppConst.StandToPrepare, ToNextGame);
+            // 第一回合先看一眼对手，之后等被打的人站起来；回合开始时才换攻击方，上一击还在落的武器不算他的
+            DOTween.Sequence().InsertCallback(curGameState == GameState.Game_Start ? 2f : AppConst.StandTime + AppConst.StandToPrepare, () =>
+            {
+                curAttackUserid = userId;
+                ToNextGame();
+            });
         }
 
         public override void ToNextGame()

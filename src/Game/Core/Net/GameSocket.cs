@@ -5,6 +5,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using Google.Protobuf;
+using Game.Core.Scene;
 using LogFramework;
 
 namespace Game.Core.Net
@@ -24,7 +25,7 @@ namespace Game.Core.Net
 
     /// <summary>
     /// 游戏长连接：帧格式 4 字节大端长度 + 2 字节大端指令号 + protobuf 消息体；
-    /// 收到的消息在主线程 DispatchMessages 时分发
+    /// 收到的消息在主线程 DispatchMessages 时分发；要切换场景时，后面的消息留给新场景
     /// </summary>
     public class GameSocket : Singleton<GameSocket>
     {
@@ -87,7 +88,7 @@ namespace Game.Core.Net
         public void DispatchMessages()
         {
             GameResponse resp;
-            while (received.TryDequeue(out resp))
+            while (!AppSceneManager.Instance.SceneChanging && received.TryDequeue(out resp))
             {
                 MessageListener listener;
                 if (responses.TryGetValue(resp.CmdID, out listener))

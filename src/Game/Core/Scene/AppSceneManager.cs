@@ -27,6 +27,12 @@ namespace Game.Core.Scene
 
         private SceneType nextScene = SceneType.None;
 
+        //场景还没切换完：收到的消息等新场景加载好再处理
+        public bool SceneChanging
+        {
+            get { return nextScene != SceneType.None; }
+        }
+
         /// <summary>
         /// 和 Unity 的 LoadScene 一样，场景在这一帧结束时才切换，这一帧里旧场景还在
         /// </summary>
