@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): simple 2D physics (gravity, resting on static colliders, contact messages, raycasts).
+// Stand-in for the Unity engine (UnityEngine): simple 2D physics (gravity, joined ragdolls, resting on static colliders, contact messages, raycasts).
 using System.Collections.Generic;
 
 namespace UnityEngine;
@@ -83,36 +83,56 @@ public static class Physics2D
     {
         var bodies = new List<Rigidbody2D>();
         PlayerLoop.ForEachActive(g => { foreach (var c in g.comps) if (c is Rigidbody2D rb && rb.simulated && g.inScene) bodies.Add(rb); });
+        // As joints hold a ragdoll, a dynamic body moves as one with its outermost dynamic ancestor (the joint's root):
+        // the group shares one velocity, from the momentum of its parts.
+        var root = new Dictionary<Rigidbody2D, Rigidbody2D>();
+        foreach (var b in bodies)
+        {
+            root[b] = b;
+            if (b.Dynamic)
+                for (var t = b.transform.parentT; t != null; t = t.parentT)
+                    if (t.go.GetComponent<Rigidbody2D>() is Rigidbody2D r && r.Dynamic && bodies.Contains(r)) root[b] = r;
+        }
+        foreach (var r in new HashSet<Rigidbody2D>(root.Values))
+        {
+            Vector2 p = Vector2.zero;
+            float m = 0;
+            foreach (var b in bodies)
+                if (root[b] == r)
+                {
+                    if (!b.isKinematic) b.velocity += (gravity * b.gravityScale + b.force / b.mass) * dt;
+                    p += b.velocity * b.mass;
+                    m += b.mass;
+                }
+            if (r.Dynamic) foreach (var b in bodies) if (root[b] == r) b.velocity = p / m;
+        }
         // Each body keeps its own world motion, also as the child of another body.
         var starts = bodies.ConvertAll(b => b.transform.position);
-        var fall = new Dictionary<Rigidbody2D, float>();
         for (int i = 0; i < bodies.Count; i++)
         {
             var b = bodies[i];
-            if (!b.isKinematic) b.velocity += (gravity * b.gravityScale + b.force / b.mass) * dt;
             b.force = Vector2.zero;
             b.transform.position = starts[i] + (Vector3)(b.velocity * dt);
-            fall[b] = b.velocity.y * dt;
         }
 
-        // A dynamic body coming down onto a solid collider without a Rigidbody2D rests on top of it.
+        // A dynamic body (or joined group) coming down onto a solid collider without a Rigidbody2D rests on top of it.
         var shapes = Shapes();
         bool pushed = false;
         foreach (var b in bodies)
         {
-            if (!b.Dynamic) continue;
+            if (!b.Dynamic || root[b] != b) continue;
             float pen = 0;
             foreach (var a in shapes)
-                if (a.rb == b && !a.c.isTrigger)
+                if (a.rb != null && root.TryGetValue(a.rb, out var ar) && ar == b && !a.c.isTrigger)
                     foreach (var s in shapes)
-                        if (s.rb == null && !s.c.isTrigger) pen = Mathf.Max(pen, UpPenetration(a, s, fall[b]));
+                        if (s.rb == null && !s.c.isTrigger) pen = Mathf.Max(pen, UpPenetration(a, s, b.velocity.y * dt));
             if (pen <= 0) continue;
             pushed = true;
             b.transform.position += new Vector3(0, pen, 0);
             var v = b.velocity;
             v.y = Mathf.Max(v.y, 0);
             v.x = Mathf.MoveTowards(v.x, 0, 0.4f * -gravity.y * b.gravityScale * dt);
-            b.velocity = v;
+            foreach (var g in bodies) if (root[g] == b) g.velocity = v;
         }
         if (pushed) shapes = Shapes();
 

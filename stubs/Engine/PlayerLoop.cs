@@ -46,10 +46,11 @@ namespace UnityEngine
         }
 
         // One frame: Start calls, FixedUpdate + physics in fixed steps, Update, timers and tweens, LateUpdate, destroys.
+        // Game time (deltaTime, fixed steps, Invoke, tweens) runs at Time.timeScale; Update and LateUpdate run every frame.
         public static void Step(float deltaTime)
         {
             EnsureStarted();
-            float dt = deltaTime;
+            float dt = deltaTime * Time.timeScale;
             Time.frameDelta = dt;
             Time.time += dt;
             RunStarts();
@@ -66,7 +67,7 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             TickTimers();
-            DG.Tweening.DOTween.Tick(dt);
+            DG.Tweening.DOTween.Tick(dt, deltaTime);
             Broadcast("LateUpdate");
             ProcessDestroys();
             Input.EndFrame();
@@ -84,6 +85,7 @@ namespace UnityEngine
             DG.Tweening.DOTween.Clear();
             fixedAccum = 0;
             Time.frameDelta = Time.time = 0;
+            Time.timeScale = 1;
             Time.inFixedStep = false;
             Input.ResetAll();
             PlayerPrefs.ResetAll();
@@ -230,6 +232,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
         public static float fixedDeltaTime => 0.02f;
+        public static float timeScale { get; set; } = 1;
     }
 }
 

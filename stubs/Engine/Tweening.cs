@@ -10,7 +10,7 @@ public delegate void TweenCallback();
 public abstract class Tween
 {
     internal float elapsed = -1, duration;
-    internal bool killed;
+    internal bool killed, independent;
     internal TweenCallback onComplete;
     internal object target;
 
@@ -87,7 +87,8 @@ public static class DOTween
     internal static Tweener Add(Tweener t) { active.Add(t); return t; }
 
     // Called once a frame by PlayerLoop.Step; a tween made during this tick starts on the next one.
-    internal static void Tick(float dt)
+    // dt is scaled by Time.timeScale; a tween set to ignore it moves on by the frame's real time.
+    internal static void Tick(float dt, float unscaledDt)
     {
         foreach (var t in active.ToArray())
         {
@@ -95,7 +96,7 @@ public static class DOTween
             // Like DOTween's safe mode: a tween whose target was destroyed is dropped.
             if (t.target is UnityEngine.Object o && o == null) { t.killed = true; continue; }
             bool done = false;
-            PlayerLoop.Call(() => done = t.Advance(dt));
+            PlayerLoop.Call(() => done = t.Advance(t.independent ? unscaledDt : dt));
             if (done && !t.killed) { t.killed = true; Tween.Fire(t.onComplete); }
         }
         active.RemoveAll(t => t.killed);
@@ -106,6 +107,7 @@ public static class DOTween
 public static class TweenSettingsExtensions
 {
     public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+    public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independent = isIndependentUpdate; return t; }
 }
 
 public static class ShortcutExtensions

@@ -84,6 +84,8 @@ namespace Game.Tests
         public void AMissStaysOnTheGroundTheComputerShootsBackAndOldArrowsAreCleaned()
         {
             EnterPve();
+            // 电脑用刀：炸弹打中可能把人炸进陷阱，这一局就没有第三回合了
+            Rig("right").SetWeapon(1);
             Drag(80, 0.3f);
             Harness.StepUntil(() => Module.round == 2, 10);
             PlayerArrow miss = Object.FindObjectsOfType<PlayerArrow>().Single(a => a.myRound == 1);
@@ -153,13 +155,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TrapEndsTheGamePauseAndQuickChat()
+        public void PauseHoldsTheMatchAndQuickChat()
         {
             EnterPve();
-            Harness.Click("pauseBtn");
-            Harness.Click("back/resume");
-            Harness.Step(0.5f);
-            Assert.Null(Harness.Find("PausePanel"));
             Harness.Click("chatBtn/chat");
             Harness.Click("dialogItem (1)");
             Assert.Equal(AppConst.chatWords[1], Text("toastItem (0)/toastItem/words"));
@@ -167,10 +165,33 @@ namespace Game.Tests
             Assert.Null(Harness.Find("toastItem"));
             Assert.Null(Harness.Find("ChatPanel"));
 
-            Rig("right").transform.position = new Vector3(45, -5, 0);
-            Harness.Step(0.1f);
-            Assert.Equal(GameState.Game_End, Module.curGameState);
+            // 武器还在飞的时候暂停：武器、回合和电脑都停着，面板自己的动画照常
+            Drag(80, 0.3f);
+            Harness.Step(0.3f);
+            Harness.Click("pauseBtn");
+            Transform arrow = Module.curArrow.transform;
+            Vector3 pos = arrow.position;
+            Harness.Step(6f);
+            Assert.Equal(pos, arrow.position);
+            Assert.Equal(1, Module.round);
+            Harness.Click("back/resume");
+            Harness.Step(0.5f);
+            Assert.Null(Harness.Find("PausePanel"));
+            Assert.NotEqual(pos, arrow.position);
+            Harness.StepUntil(() => Module.round == 2, 10);
+        }
+
+        [Fact]
+        public void ABlastThrowsAPlayerAtTheCliffEdgeIntoTheTrap()
+        {
+            EnterPve();
+            PlayerRigController right = Rig("right");
+            right.transform.position = new Vector3(AppConst.StartPosition_Max, 0, 0);
+            Module.WeaponExplode(right.transform.position + Vector3.left, 3);
+            Harness.StepUntil(() => Module.curGameState == GameState.Game_End, 5);
+            Assert.True(right.IsInTrap);
             Assert.True(Module.isWin);
+            Assert.NotNull(Harness.Find("tipBack/tip (2)"));
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OutOfAttemptsReliveByAdThenSettleAndBackToHall()
+        public void OutOfAttemptsReliveByAdThenSettleBackToHallAndTheNextMatchKeepsItsEdge()
         {
             Enter();
             M.AttackApple();
@@ -123,6 +123,15 @@ namespace Game.Tests
             Click("RewardEndPanel/back/Main");
             StepUntil(() => Find("HallPanel") != null);
             Assert.Equal(1, GameDataManager.Instance.PersonaId);
+
+            // 下一局对战用自己的场景边界：落在悬崖下的武器留在地上
+            StepUntil(() => Find<Game.Module.Hall.HallPanel>("HallPanel").personId != 0);
+            Click("btnPVE");
+            StepUntil(() => PVEGameModule.Instance.round == 1);
+            GameObject arrow = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/weapon/fu"), new Vector3(55, -5), Quaternion.identity);
+            arrow.GetComponent<PlayerArrow>().StartFly(2, Vector3.up * -1, 0.5f, true, false);
+            Step(1f);
+            Assert.True(arrow != null);
         }
 
         [Fact]

@@ -35,6 +35,7 @@ namespace Game.GameModule
         /// </summary>
         protected void LoadBattle(long _leftUserId)
         {
+            AppConst.ArrowXMax = AppConst.ArrowXMaxBattle;
             ResourcesManager.Instance.LoadAsset("Prefabs/UI/Game/GameHpPanel", go =>
             {
                 GameObject hpPanel = null;

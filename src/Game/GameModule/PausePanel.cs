@@ -22,12 +22,19 @@ namespace Game.GameModule
 
         public void ShowPanel()
         {
+            // 面板开着比赛的时间停下；关掉面板或者离开场景时恢复
+            Time.timeScale = 0;
             new ZoomAnimation(back_g, gameObject, 0.3f).PlayOpen();
         }
 
         public void HidePanel(bool destroyAfterAnimation = true)
         {
             new ZoomAnimation(back_g, gameObject, 0.3f).PlayClose(destroyAfterAnimation);
+        }
+
+        void OnDisable()
+        {
+            Time.timeScale = 1;
         }
     }
 }

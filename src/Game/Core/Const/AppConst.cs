@@ -56,8 +56,9 @@ namespace Game.Core.Const
         public const float DisPlace_Min = 8;
         public const float DisPlace_Max = 25;
         public const float DisPlaceMinDistance = 3;
-        //武器飞出场景的横坐标
-        public static float ArrowXMax = 60;
+        //武器飞出场景的横坐标，每种玩法开场时设成自己的
+        public static float ArrowXMax = ArrowXMaxBattle;
+        public const float ArrowXMaxBattle = 60;
         public const float ArrowXMaxReward = 50;
         public const int DiamondAppleRoundNum = 5;
         public const int ReliveGold = 200;

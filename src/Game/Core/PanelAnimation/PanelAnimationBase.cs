@@ -25,7 +25,7 @@ namespace Game.Core.PanelAnimation
     }
 
     /// <summary>
-    /// 缩放动画：打开从 0 放大到 1，关闭缩小到 0 后隐藏或销毁面板
+    /// 缩放动画：打开从 0 放大到 1，关闭缩小到 0 后隐藏或销毁面板；不受 Time.timeScale 影响，暂停时也能播放
     /// </summary>
     public class ZoomAnimation : PanelAnimationBase
     {
@@ -37,12 +37,12 @@ namespace Game.Core.PanelAnimation
         {
             panel.SetActive(true);
             back.transform.localScale = Vector3.zero;
-            back.transform.DOScale(Vector3.one, time);
+            back.transform.DOScale(Vector3.one, time).SetUpdate(true);
         }
 
         public override void PlayClose(bool destroy)
         {
-            back.transform.DOScale(Vector3.zero, time).OnComplete(() =>
+            back.transform.DOScale(Vector3.zero, time).SetUpdate(true).OnComplete(() =>
             {
                 if (destroy)
                 {
