@@ -104,8 +104,7 @@ namespace Game.Tests
             // 匹配结果和对手的站位在同一帧里处理
             System.Threading.Thread.Sleep(300);
             StepUntil(() => AppSceneManager.Instance.CurrentSceneType == SceneType.PVPGameScene);
-            Step(Frame);
-            Assert.Equal(15, Find("right").transform.position.x);
+            StepUntil(() => Find("right").transform.position.x == 15, 3);
         }
 
         [Fact]

@@ -158,6 +158,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheWeaponSkillIsUsedOncePerShotAndARefusedCheckKeepsIt()
+        {
+            Enter();
+            M.AttackUserId = 0;
+            Assert.False(M.CanUseWeaponSkill());
+            M.AttackUserId = GameDataManager.Instance.UserId;
+            Assert.True(M.CanUseWeaponSkill());
+            Assert.False(M.CanUseWeaponSkill());
+            M.ToNextGame();
+            Assert.True(M.CanUseWeaponSkill());
+        }
+
+        [Fact]
         public void GoldReliveIsOfferedOnceAndTheRunIsSettledOnce()
         {
             Enter();

@@ -110,10 +110,10 @@ namespace Game.GameModule
         //能否使用技能
         public bool CanUseWeaponSkill()
         {
-            // The flag is set on every call, so after the first call of a shot this returns false,
-            // even when that first call was refused; ClearWeaponSplit clears it for the next shot.
+            // Only a granted call uses the skill up, so after it this returns false for the rest
+            // of the shot; ClearWeaponSplit clears it for the next shot.
             var canUse=!useWeaponSkill&&AttackUserId == GameDataManager.Instance.UserId;
-            useWeaponSkill = true;
+            useWeaponSkill |= canUse;
             return canUse;
             
         }

@@ -118,9 +118,11 @@ namespace Game.GameModule {
         }
 
         public override void ToNextGame() {
-            if (curGameState == GameState.Game_End) {
+            // With no attempt left the relive panel is up; Relive gives one back before it calls this.
+            if (curGameState == GameState.Game_End || attackTime <= 0) {
                 return;
             }
+            ClearWeaponSplit();
             // The previous apple is removed before a new one is made, so only one apple_g exists
             // at a time.
             if (apple_g != null) {

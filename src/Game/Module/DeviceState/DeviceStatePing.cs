@@ -94,5 +94,13 @@ namespace Game.Module.DeviceState
         {
             ping = new Ping(IP);
         }
+
+        void OnDestroy()
+        {
+            if (ping != null)
+            {
+                ping.DestroyPing();
+            }
+        }
     }
 }

@@ -27,6 +27,10 @@ namespace Game.Module.DeviceState
             // below.
             EnableOneImage(wifiGreen);
             UpdateWifiState();
+        }
+
+        void OnEnable()
+        {
             InvokeRepeating("UpdateWifiState",1f,1f);
         }
 
@@ -80,8 +84,7 @@ namespace Game.Module.DeviceState
         }
 
         /// <summary>
-        /// Stopped on disable as well as destroy; re-enabling does not restart polling, because
-        /// Start runs only once.
+        /// Stopped on disable as well as destroy; OnEnable starts polling again.
         /// </summary>
         void OnDisable()
         {

@@ -543,9 +543,7 @@ namespace Game.Module.Hall
                     weaponPosA.transform.GetChild(1).GetComponent<Image>().sprite = GetWeaponImg(Singleton<GameDataManager>.Instance.personasDic[personId].other_weapon_a_id);
                     weaponPosA.transform.GetChild(1).GetChild(1).GetComponent<Text>().text = GetWeaponNameById(Singleton<GameDataManager>.Instance.personasDic[personId].other_weapon_a_id);
                     weaponPosA.GetComponent<WeaponTipsCol>().bagId = Singleton<GameDataManager>.Instance.personasDic[personId].other_weapon_a_id;
-                    // This sets tipType on the main weapon, not on weaponPosA; the slot's bagId is
-                    // set on the line above.
-                    imgMainWeapon.GetComponent<WeaponTipsCol>().tipType = TipType.weapon;
+                    weaponPosA.GetComponent<WeaponTipsCol>().tipType = TipType.weapon;
                 }
                 else
                 {
@@ -562,7 +560,7 @@ namespace Game.Module.Hall
                     weaponPosB.transform.GetChild(1).GetComponent<Image>().sprite = GetWeaponImg(Singleton<GameDataManager>.Instance.personasDic[personId].other_weapon_b_id);
                     weaponPosB.transform.GetChild(1).GetChild(1).GetComponent<Text>().text = GetWeaponNameById(Singleton<GameDataManager>.Instance.personasDic[personId].other_weapon_b_id);
                     weaponPosB.GetComponent<WeaponTipsCol>().bagId = Singleton<GameDataManager>.Instance.personasDic[personId].other_weapon_b_id;
-                    imgMainWeapon.GetComponent<WeaponTipsCol>().tipType = TipType.weapon;
+                    weaponPosB.GetComponent<WeaponTipsCol>().tipType = TipType.weapon;
                 }
                 else
                 {

@@ -222,8 +222,8 @@ namespace Game.Module.Player
 
             curAnimType = _type;
 
-            // The weapon holder starts hidden and only the Rotate branch shows it again.
-            weaponPos_T.gameObject.SetActive(false);
+            // The weapon holder is hidden, except while a take-out plays; the Rotate branch shows it.
+            weaponPos_T.gameObject.SetActive(curAnimationName == AnimationName.AnimName_TakeOut);
 
             if (_type == AnimationType.Animation_None)
             {
