@@ -38,6 +38,14 @@ namespace Game.Tests
             gameServer = server::GameServer.ServerHost.Start(httpPort, FreePort(), 2f);
         }
 
+        /// <summary>Steps until the servers' stand-in holds a user waiting for an opponent.</summary>
+        public static void StepUntilAUserWaits()
+        {
+            object socket = typeof(server::GameServer.Server).GetField("socket", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gameServer);
+            var waiting = (System.Collections.ICollection)socket.GetType().GetField("waiting", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(socket);
+            StepUntil(() => waiting.Count > 0);
+        }
+
         static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

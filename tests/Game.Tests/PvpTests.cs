@@ -24,7 +24,12 @@ namespace Game.Tests
         public const long Id = 99001;
         readonly NetworkStream stream = new TcpClient("127.0.0.1", LoginModule.Instance.ServerPort).GetStream();
 
-        public Peer() => Send(4, new StartMatchingReq { UserId = Id });
+        // The game's request lands first, so the game is Players[0].
+        public Peer()
+        {
+            StepUntilAUserWaits();
+            Send(4, new StartMatchingReq { UserId = Id });
+        }
 
         public void Send(int cmd, IMessage msg)
         {
