@@ -36,7 +36,7 @@ namespace Game.Tests
             new GameObject("GameMain").AddComponent<GameMain>();
             Step(Frame);
             Assert.NotNull(Find("ViewLayer/LoadingPanel"));
-            StepUntil(() => HallModule.Instance.a == 5 && Find("HallPanel") != null);
+            StepUntil(() => HallModule.Instance.loadedDataCount == 5 && Find("HallPanel") != null);
             Step(0.2f);
 
             Assert.Null(Find("LoadingPanel"));
@@ -202,13 +202,13 @@ namespace Game.Tests
         public void FailedRepliesChangeNothing()
         {
             StartGame();
-            int a = HallModule.Instance.a;
+            int loaded = HallModule.Instance.loadedDataCount;
             HallModule.Instance.ChangePersonResult("{\"code\":1,\"msg\":\"unknown user\"}");
             HallModule.Instance.GetVideoInfoResult("error: connection refused");
             TaskModule.Instance.TaskResult("error: connection refused");
             Assert.Equal(1, Data.PersonaId);
             Assert.Equal(10, Data.Diamond);
-            Assert.Equal(a, HallModule.Instance.a);
+            Assert.Equal(loaded, HallModule.Instance.loadedDataCount);
             Assert.Equal(3, Data.allTaskInfoDic.Count);
         }
     }

@@ -91,7 +91,7 @@ namespace Game.Tests
                 PlayerPrefs.SetInt(Game.Core.Const.AppConst.Key_noob, 1);
             }
             new GameObject("GameMain").AddComponent<GameMain>();
-            StepUntil(() => Game.Module.Hall.HallModule.Instance.a == 5 && Find("HallPanel") != null);
+            StepUntil(() => Game.Module.Hall.HallModule.Instance.loadedDataCount == 5 && Find("HallPanel") != null);
             Step(0.2f);
         }
 

@@ -21,11 +21,11 @@ namespace Game.Module.Hall
     public class HallModule : ModuleSingleton<HallModule>
     {
         //已经返回的大厅数据个数，到 5 时大厅面板填充自己
-        public int a;
+        public int loadedDataCount;
 
         public override void Init()
         {
-            a = 0;
+            loadedDataCount = 0;
             Singleton<LoadingModule>.Instance.Init();
             PostUserId(AppConst.Url_getUserInfo, UserInfoResult);
             PostUserId(AppConst.Url_getPersonas, PersonasResult);
@@ -83,7 +83,7 @@ namespace Game.Module.Hall
             gameData.PersonaId = (int)data["persona_id"];
             gameData.SkillId = (int)data["skill_id"];
             gameData.canSignIn = (bool)data["can_sign_in"];
-            a++;
+            loadedDataCount++;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Game.Module.Hall
             {
                 _dic[_key(item)] = item;
             }
-            a++;
+            loadedDataCount++;
         }
 
         void PersonasResult(string _result)

@@ -227,9 +227,9 @@ namespace Game.Module.Hall
         // Update is called once per frame
         void Update()
         {
-            // The panel fills itself in once, on the first frame where HallModule.a equals 5;
-            // isSetInfo keeps it from running again on later frames.
-            if (Singleton<HallModule>.Instance.a == 5)
+            // The panel fills itself in once, on the first frame where HallModule.loadedDataCount
+            // equals 5; isSetInfo keeps it from running again on later frames.
+            if (Singleton<HallModule>.Instance.loadedDataCount == 5)
             {
                 if (isSetInfo)
                 {
