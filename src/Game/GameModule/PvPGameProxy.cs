@@ -16,17 +16,17 @@ namespace Game.GameModule {
             LogController.Log(this, "添加监听");
             // Each handler checks the same command ID it is registered under here. If an ID is
             // changed in one place only, the broadcast gets logged as an error and dropped.
-            Singleton<GameSocket>.Instance.AddListener(9, new MessageListener(GameUserReadyBroadcast));
-            Singleton<GameSocket>.Instance.AddListener(18, new MessageListener(NotifyGameStart));
-            Singleton<GameSocket>.Instance.AddListener(15, new MessageListener(NotifyChangeWeapon));
-            Singleton<GameSocket>.Instance.AddListener(11, new MessageListener(NotifyChangeAngle));
-            Singleton<GameSocket>.Instance.AddListener(13, new MessageListener(NotifyThrowWeapon));
-            Singleton<GameSocket>.Instance.AddListener(17, new MessageListener(NotifyWeapEnd));
-            Singleton<GameSocket>.Instance.AddListener(19, new MessageListener(NotifyGameEnd));
-            Singleton<GameSocket>.Instance.AddListener(22, new MessageListener(NotifyPos));
-            Singleton<GameSocket>.Instance.AddListener(24, new MessageListener(NotifyUseWeaponSkill));
-            Singleton<GameSocket>.Instance.AddListener(26, new MessageListener(NotifyUseSkill));
-            Singleton<GameSocket>.Instance.AddListener(28, new MessageListener(NotifyChat));
+            Singleton<GameSocket>.Instance.AddListener(9, GameUserReadyBroadcast);
+            Singleton<GameSocket>.Instance.AddListener(18, NotifyGameStart);
+            Singleton<GameSocket>.Instance.AddListener(15, NotifyChangeWeapon);
+            Singleton<GameSocket>.Instance.AddListener(11, NotifyChangeAngle);
+            Singleton<GameSocket>.Instance.AddListener(13, NotifyThrowWeapon);
+            Singleton<GameSocket>.Instance.AddListener(17, NotifyWeapEnd);
+            Singleton<GameSocket>.Instance.AddListener(19, NotifyGameEnd);
+            Singleton<GameSocket>.Instance.AddListener(22, NotifyPos);
+            Singleton<GameSocket>.Instance.AddListener(24, NotifyUseWeaponSkill);
+            Singleton<GameSocket>.Instance.AddListener(26, NotifyUseSkill);
+            Singleton<GameSocket>.Instance.AddListener(28, NotifyChat);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Game.GameModule {
         public void GameUserReady() {
             GameUserReadyReq gameUserReadyReq = new GameUserReadyReq();
             gameUserReadyReq.IsReady = true;
-            Singleton<GameSocket>.Instance.Send((ushort)8, gameUserReadyReq);
+            Singleton<GameSocket>.Instance.Send(8, gameUserReadyReq);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Game.GameModule {
         /// and the body is never parsed.
         /// </summary>
         private void GameUserReadyBroadcast(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 9) {
+            if (cmdID != 9) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -52,7 +52,7 @@ namespace Game.GameModule {
         }
 
         private void NotifyGameStart(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 18) {
+            if (cmdID != 18) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -73,11 +73,11 @@ namespace Game.GameModule {
             // The sender's own UserId is stamped on the request. That lets the broadcast handler
             // move the right player.
             synchronizationPositionReq.UserId = Singleton<GameDataManager>.Instance.UserId;
-            Singleton<GameSocket>.Instance.Send((ushort)21, synchronizationPositionReq);
+            Singleton<GameSocket>.Instance.Send(21, synchronizationPositionReq);
         }
 
         private void NotifyPos(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 22) {
+            if (cmdID != 22) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -88,11 +88,11 @@ namespace Game.GameModule {
         public void SendChangeWeapon(int _weaponId) {
             ChangeWeaponsReq changeWeaponsReq = new ChangeWeaponsReq();
             changeWeaponsReq.WeaponId = _weaponId;
-            Singleton<GameSocket>.Instance.Send((ushort)14, changeWeaponsReq);
+            Singleton<GameSocket>.Instance.Send(14, changeWeaponsReq);
         }
 
         private void NotifyChangeWeapon(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 15) {
+            if (cmdID != 15) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -110,11 +110,11 @@ namespace Game.GameModule {
             preconditioningReq.RotateX = _angle.x;
             preconditioningReq.RotateY = _angle.y;
             preconditioningReq.CameraView = _force;
-            Singleton<GameSocket>.Instance.Send((ushort)10, preconditioningReq);
+            Singleton<GameSocket>.Instance.Send(10, preconditioningReq);
         }
 
         private void NotifyChangeAngle(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 11) {
+            if (cmdID != 11) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -131,11 +131,11 @@ namespace Game.GameModule {
             shootArrowReq.RotateX = _angle.x;
             shootArrowReq.RotateY = _angle.y;
             shootArrowReq.Power = _force;
-            Singleton<GameSocket>.Instance.Send((ushort)12, shootArrowReq);
+            Singleton<GameSocket>.Instance.Send(12, shootArrowReq);
         }
 
         private void NotifyThrowWeapon(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 13) {
+            if (cmdID != 13) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -150,11 +150,11 @@ namespace Game.GameModule {
             arrowSplitReq.Type = type;
             arrowSplitReq.DirectionX = _direction.x;
             arrowSplitReq.DirectionY = _direction.y;
-            Singleton<GameSocket>.Instance.Send((ushort)23, arrowSplitReq);
+            Singleton<GameSocket>.Instance.Send(23, arrowSplitReq);
         }
 
         private void NotifyUseWeaponSkill(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 24) {
+            if (cmdID != 24) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -176,12 +176,12 @@ namespace Game.GameModule {
                 CalculationDamageReq calculationDamageReq = new CalculationDamageReq();
                 calculationDamageReq.Damage = _hp;
                 calculationDamageReq.HitPart = bodyType;
-                Singleton<GameSocket>.Instance.Send((ushort)16, calculationDamageReq);
+                Singleton<GameSocket>.Instance.Send(16, calculationDamageReq);
             }
         }
 
         private void NotifyWeapEnd(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 17) {
+            if (cmdID != 17) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -193,7 +193,7 @@ namespace Game.GameModule {
         }
 
         private void NotifyGameEnd(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 19) {
+            if (cmdID != 19) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -213,7 +213,7 @@ namespace Game.GameModule {
             UsersDeadReq usersDeadReq = new UsersDeadReq();
             usersDeadReq.DeadType = type;
             usersDeadReq.DeadUserId = userId;
-            Singleton<GameSocket>.Instance.Send((ushort)20, usersDeadReq);
+            Singleton<GameSocket>.Instance.Send(20, usersDeadReq);
         }
 
         /// <summary>
@@ -224,12 +224,12 @@ namespace Game.GameModule {
             if (Singleton<GameDataManager>.Instance.UserId == GameModuleSingleton<PVPGameModule>.Instance.curAttackUserid) {
                 UseSkillReq useSkillReq = new UseSkillReq();
                 useSkillReq.SkillId = id;
-                Singleton<GameSocket>.Instance.Send((ushort)25, useSkillReq);
+                Singleton<GameSocket>.Instance.Send(25, useSkillReq);
             }
         }
 
         private void NotifyUseSkill(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 26) {
+            if (cmdID != 26) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }
@@ -244,11 +244,11 @@ namespace Game.GameModule {
             GameChatReq gameChatReq = new GameChatReq();
             gameChatReq.MessageId = id;
             gameChatReq.UserId = Singleton<GameDataManager>.Instance.UserId;
-            Singleton<GameSocket>.Instance.Send((ushort)27, gameChatReq);
+            Singleton<GameSocket>.Instance.Send(27, gameChatReq);
         }
 
         private void NotifyChat(ushort cmdID, GameResponse resp) {
-            if ((int)cmdID != 28) {
+            if (cmdID != 28) {
                 LogController.LogError(this, "消息指令出错");
                 return;
             }

@@ -41,7 +41,7 @@ namespace Game.GameModule {
         private bool attackApple;
 
         public RewardGameModule() {
-            Singleton<EventBus>.Instance.Register(EventID.SceneExit, new Game.Core.Event.EventHandler(OnSceneExit));
+            Singleton<EventBus>.Instance.Register(EventID.SceneExit, OnSceneExit);
         }
 
         public override void ShowScene() {

@@ -26,7 +26,7 @@ namespace Game.Module.Hall
             // The handler for command 5 is registered before the request with command 4 is sent,
             // so the reply cannot arrive before its handler exists.
             Singleton<GameSocket>.Instance.AddResponse(5, StartMatchResponse);
-            Singleton<GameSocket>.Instance.Send((ushort)4, req);
+            Singleton<GameSocket>.Instance.Send(4, req);
         }
 
         void StartMatchResponse(ushort cmdID, GameResponse resp)
