@@ -268,9 +268,8 @@ namespace Game.GameModule
                 showAngle_g.SetActive(true);
             }
 
-            Vector3 headPos = _headPos;
             // The angle readout floats 250 units above the head position.
-            showAngle_g.transform.position = new Vector3(headPos.x, headPos.y + 250, 0);
+            showAngle_g.transform.position = new Vector3(_headPos.x, _headPos.y + 250, 0);
 
             // Force is shown as a whole percent and the angle as whole degrees, both truncated.
             // For example, force 0.678 and angle 45.9 display as 67% and 45°.

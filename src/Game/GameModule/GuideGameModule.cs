@@ -43,15 +43,15 @@ namespace Game.GameModule
 
             ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0", go =>
             {
-                var scene = UnityEngine.Object.Instantiate(go);
+                UnityEngine.Object.Instantiate(go);
             });
             ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0_1", go =>
             {
-                var scene = UnityEngine.Object.Instantiate(go);
+                UnityEngine.Object.Instantiate(go);
             });
             ResourcesManager.Instance.LoadAsset("Prefabs/Scene/Scene_0_2", go =>
             {
-                var scene = UnityEngine.Object.Instantiate(go);
+                UnityEngine.Object.Instantiate(go);
             });
 
             player_gs = new GameObject[2];

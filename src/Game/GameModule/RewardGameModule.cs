@@ -104,7 +104,6 @@ namespace Game.GameModule {
                 StartFollow(player_gs[0].transform);
                 players[0].PrepareForAttack(true);
                 players[1].PrepareForBeAttack();
-                Vector3 pos2 = players[1].transform.position;
                 CreateApple();
                 myCameraFollow.SetFollow(players[0].transform.position, players[1].transform.position);
             });

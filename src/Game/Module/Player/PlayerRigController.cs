@@ -751,8 +751,7 @@ namespace Game.Module.Player
             Vector3 direction = directionTo * AppConst.MaxExplodeForce*10;
             
             
-            Transform head = head_T;
-            head.GetComponent<Rigidbody2D>().AddForce(direction,ForceMode2D.Impulse);
+            head_T.GetComponent<Rigidbody2D>().AddForce(direction,ForceMode2D.Impulse);
             
             Singleton<GameModuleDataManager>.Instance.CurrentGameModule().StartFollow(transform);
             
@@ -772,8 +771,7 @@ namespace Game.Module.Player
             float hitHp = AppConst.HeadHarm *(1 +Singleton<GameModuleDataManager>.Instance.CurrentGameModule(). ShowAngle*Singleton<GameModuleDataManager>.Instance.CurrentGameModule().ShowForce*0.01f)*curAttackWalue;
             Vector3 direction = directionTo * AppConst.MaxExplodeForce*10;
 
-            Transform head = head_T;
-            head.GetComponent<Rigidbody2D>().AddForce(direction,ForceMode2D.Impulse);
+            head_T.GetComponent<Rigidbody2D>().AddForce(direction,ForceMode2D.Impulse);
             
             var seq  =DOTween.Sequence();
             seq.InsertCallback(1,()=>{
