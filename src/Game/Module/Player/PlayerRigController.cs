@@ -893,7 +893,7 @@ namespace Game.Module.Player
 
                     // 当场景是PVE特有的
                     
-                    if (GameDataManager.Instance.curGameType==0)
+                    if (GameDataManager.Instance.curGameType==GameType.Game_PVE)
                     {
                         GameModuleSingleton<PVEGameModule>.Instance.ShowTheBestAngle();
                     }
